@@ -1,0 +1,612 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Diagnostics;
+using System.Drawing.Imaging;
+using WatiN.Core.Interfaces;
+using WatiN.Core.Constraints;
+using OpenQA.Selenium;
+using OpenQA.Selenium.Interactions;
+using OpenQA.Selenium.Remote;
+using OpenQA.Selenium.Chrome;
+using OpenQA.Selenium.Safari;
+
+namespace WebAutomation.Browsers.Safari
+{
+    /// <summary>
+    /// Wrapper class for the Safari browser
+    /// </summary>
+    public class SafariBrowser : WebBrowserObject
+    {
+        private SafariDriver _safari = null;
+
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public SafariBrowser()
+        {
+            // Any Safari already running is killed first, so the driver always starts against a
+            // fresh browser; this also closes Safari windows that a person has open on the
+            // machine.
+            System.Diagnostics.Process[] procs = System.Diagnostics.Process.GetProcessesByName("Safari");
+            foreach (System.Diagnostics.Process proc in procs)
+            {
+                proc.Kill();
+            }
+            SafariOptions options = new SafariOptions();
+            // The driver is told to use port 8181; a second instance built while this one is alive
+            // would need that same port.
+            options.Port = 8181;                     
+            _safari = new SafariDriver(options);               
+        }
+                
+        private void _highlightElement(IWebElement element)
+        {
+            _safari.ExecuteScript("arguments[0].style.backgroundColor='yellow'", element);
+        }
+
+        /// <summary>
+        /// Expects the constraint text in the form Attribute 'name' equals 'value' and returns only
+        /// the value with quotes stripped. For example, Attribute 'id' equals 'btnGo' gives btnGo.
+        /// A constraint text without " equals " leaves a single piece, and reading the second piece
+        /// throws.
+        /// </summary>
+        private string _getFindValue(Constraint find)
+        {
+            string findValue = "";
+            // The caret is used as the split marker, so a caret inside the searched value cuts the
+            // value short.
+            string[] splitAttributeFromValue = find.ToString().Replace("Attribute ", "").Replace(" equals ", "^").Split('^');
+            string attributeName = splitAttributeFromValue[0].Replace("'", "");
+            string attributeValueToFind = splitAttributeFromValue[1].Replace("'", "");
+            
+            findValue = attributeValueToFind;
+            return findValue;
+        }
+
+        /// <summary>
+        /// Looks the value up as a name, then as an id, then as a class name, and returns the first
+        /// match or null. The attribute named in the constraint plays no part, so an id constraint
+        /// can still match an element whose name is that value.
+        /// </summary>
+        private IWebElement _getChromeWebElement(Constraint find, string attributeValue = "", bool checkIframe = false, IWebElement iframe = null)
+        {
+            // Switching into the frame happens before the lookup, so the search runs inside the
+            // frame; the driver stays switched there afterwards.
+            if (checkIframe)
+            {
+                if ((iframe != null))
+                {
+                    _safari.SwitchTo().Frame(iframe);
+                }
+            }
+
+            string findValue = attributeValue;
+            // A constraint, when given, takes precedence over attributeValue.
+            if (find != null)
+            {
+                findValue = this._getFindValue(find);
+            }
+            IWebElement element = null;
+            bool found = false;
+            try
+            {
+                element = _safari.FindElement(By.Name(findValue));
+                found = true;
+            }
+            catch { }
+            if (!found)
+            {
+                try
+                {
+                    element = _safari.FindElement(By.Id(findValue));
+                    found = true;
+                }
+                catch { }
+            }
+            if (!found)
+            {
+                try
+                {
+                    element = _safari.FindElement(By.ClassName(findValue));
+                    found = true;
+                }
+                catch { }
+            }
+            return element;
+        }
+        
+        /// <summary>
+        /// Returns the id of the first process named Safari, or 0 when none is running. With
+        /// several Safari processes, which one comes first is whatever order the process list
+        /// gives.
+        /// </summary>
+        public override int ProcessID
+        {
+            get {
+                
+                    int processId = 0;
+                    Process[] procs = System.Diagnostics.Process.GetProcessesByName("Safari");
+                    foreach (Process proc in procs)
+                    {
+                        processId = proc.Id;
+                        break;
+                    }
+
+                    return processId;
+                }       
+            }
+
+        public override ElementProperties Button(Constraint find)
+        {
+            ElementProperties elementPro = new ElementProperties();
+            IWebElement webElement = _getChromeWebElement(find);
+            if (webElement != null)
+            {
+                elementPro.Element = webElement;
+                elementPro.Exists = true;
+            }
+            return elementPro;
+        }
+
+        public override void ButtonWaitUntilExists(Constraint find)
+        {
+        }
+
+        public override void DivWaitUntilAttributeValue(string divID, string attributeName, string expectedValue)
+        {
+        }
+
+        /// <summary>
+        /// This is a fixed pause of 20000 ms, not a check that the page has finished loading.
+        /// </summary>
+        public override void WaitForComplete()
+        {
+            this._waitForPageToLoad(20000);
+        }
+
+        public override ElementProperties CheckBox(Constraint find)
+        {
+            ElementProperties elementPro = new ElementProperties();
+            IWebElement webElement = _getChromeWebElement(find);
+            if (webElement != null)
+            {
+                elementPro.Element = webElement;
+                elementPro.Exists = true;
+            }
+            return elementPro;
+        }
+
+        public override object Div(Constraint find)
+        {
+            IWebElement div = null;
+            div = _getChromeWebElement(find);
+
+            return div;
+        }
+
+        public override object DomContainer()
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// The quality arguments are not used; the file is always saved as JPEG at the driver's
+        /// default settings.
+        /// </summary>
+        public override void CaptureWebPageAsImage(string imageFileName, string imageQualityString, int imageQuality)
+        {
+            Screenshot screenshot = ((ITakesScreenshot)_safari).GetScreenshot();
+            screenshot.SaveAsFile(imageFileName, ImageFormat.Jpeg);
+        }
+
+        public override ElementProperties Element(Constraint find)
+        {
+            ElementProperties elementPro = new ElementProperties();
+            IWebElement webElement = _getChromeWebElement(find);
+            if (webElement != null)
+            {
+                elementPro.Element = webElement;
+                elementPro.Exists = true;
+            }
+            return elementPro;
+        }
+
+        public override ElementProperties Element()
+        {
+            WatiN.Core.Element element = null;
+            ElementProperties elementPro = new ElementProperties();
+            elementPro.Element = element;
+            return elementPro;
+        }
+
+        /// <summary>
+        /// Keys run 0, 1, 2 in document order, matching the iframeIndex that the frame methods
+        /// expect. A failed lookup gives an empty dictionary rather than an exception.
+        /// </summary>
+        public override Dictionary<int, object> Frames()
+        {
+            Dictionary<int, object> frames = new Dictionary<int, object>();
+            ReadOnlyCollection<IWebElement> iframeElements = null;
+            try
+            {
+                iframeElements = _safari.FindElements(OpenQA.Selenium.By.XPath("//iframe"));
+            }
+            catch { }
+            if (iframeElements != null)
+            {
+                if (iframeElements.Count > 0)
+                {
+                    int addCounter = 0;
+                    foreach (OpenQA.Selenium.IWebElement frame in iframeElements)
+                    {
+                        frames.Add(addCounter, frame);
+                        addCounter++;
+                    }
+                }
+            }
+            return frames;
+        }
+
+        /// <summary>
+        /// The iframe is looked up but not used; the wait is only a sleep. secondsToWait is passed
+        /// on as milliseconds, so 5 waits 5 ms. An index past the last iframe throws.
+        /// </summary>
+        public override void WaitForCompleteIFrame(int iframeIndex, int secondsToWait)
+        {
+            var iframeElements = _safari.FindElements(OpenQA.Selenium.By.XPath("//iframe"));
+            var iframeElement = iframeElements[iframeIndex];
+            this._waitForPageToLoad(secondsToWait);
+        }
+
+        /// <summary>
+        /// The driver is left inside the iframe on return, so later lookups search the frame until
+        /// something switches back to the page.
+        /// </summary>
+        public override ElementProperties ElementIFrame(int iframeIndex, string idOrNameOrClassOrValue)
+        {
+            var iframeElements = _safari.FindElements(OpenQA.Selenium.By.XPath("//iframe"));
+            var iframeElement = iframeElements[iframeIndex];
+            
+            _safari.SwitchTo().Frame(iframeElement);
+            ElementProperties elementPro = new ElementProperties();
+            IWebElement webElement = _getChromeWebElement(null, idOrNameOrClassOrValue, true, iframeElement);
+            if (webElement != null)
+            {
+                elementPro.Element = webElement;
+                elementPro.Exists = true;
+            }
+            return elementPro;
+        }
+
+        public override void GoTo(string url)
+        {
+            _safari.Navigate().GoToUrl(url);
+        }
+
+        /// <summary>
+        /// When reading the source throws or comes back empty, the driver returns to the top-level
+        /// page and reads again; a throw on that second read is not caught.
+        /// </summary>
+        public override string Html()
+        {
+            string html = "";
+            bool gotHtml = false;
+            try
+            {
+                html = this._safari.PageSource;
+            }
+            catch
+            {
+                gotHtml = true;
+            }
+            if (gotHtml || string.IsNullOrEmpty(html))
+            {
+                _safari.SwitchTo().DefaultContent();
+                html = this._safari.PageSource;
+            }
+
+            return html;
+        }
+
+        /// <summary>
+        /// Returns the frame's source and leaves the driver switched into that frame.
+        /// </summary>
+        public override string HtmlIFrame(int iframeIndex)
+        {
+            string html = "";
+            var iframeElements = _safari.FindElements(OpenQA.Selenium.By.XPath("//iframe"));
+            var iframeElement = iframeElements[iframeIndex];
+            html = _safari.SwitchTo().Frame(iframeElement).PageSource;
+            return html;
+        }
+
+        public override ElementProperties Link(string attributeValue)
+        {
+            ElementProperties elementPro = new ElementProperties();
+            IWebElement webElement = _getChromeWebElement(null, attributeValue);
+            if (webElement != null)
+            {
+                elementPro.Element = webElement;
+                elementPro.Exists = true;
+            }
+            return elementPro;
+        }
+
+        /// <summary>
+        /// Keys are 0-based positions of the anchors inside the frame. The driver stays in the
+        /// frame afterwards, so a second call looks for the iframe inside the first frame rather
+        /// than on the page.
+        /// </summary>
+        public override Dictionary<int, object> FrameLinks(int iframeIndex)
+        {
+            Dictionary<int, object> frameLinks = new Dictionary<int, object>();
+            var iframeElements = _safari.FindElements(OpenQA.Selenium.By.XPath("//iframe"));
+            var iframeElement = iframeElements[iframeIndex];
+            _safari.SwitchTo().Frame(iframeElement);
+
+            var iframeRefreshedElements = _safari.FindElements(OpenQA.Selenium.By.XPath("//a"));
+
+            int addCounter = 0;
+            foreach (var link in iframeRefreshedElements)
+            {
+                frameLinks.Add(addCounter, link);
+                addCounter++;
+            }
+            return frameLinks;
+        }
+
+        /// <summary>
+        /// Each call switches into the frame from wherever the driver currently is. Both indexes
+        /// must be in range or the indexer throws.
+        /// </summary>
+        public override string GetIFrameLinkAttributeValue(int iframeIndex, int linkIndex, string attributeName)
+        {
+            string linkValue = "";
+            var iframeElements = _safari.FindElements(OpenQA.Selenium.By.XPath("//iframe"));
+            var iframeElement = iframeElements[iframeIndex];
+            _safari.SwitchTo().Frame(iframeElement);
+
+            var iframeRefreshedElements = _safari.FindElements(OpenQA.Selenium.By.XPath("//a"));
+            var link = iframeRefreshedElements[linkIndex];
+            linkValue = link.GetAttribute(attributeName);
+
+            return linkValue;
+        }        
+
+        public override string GetIFrameLinkClassName(int iframeIndex, int linkIndex)
+        {
+            string className = "";
+            var iframeElements = _safari.FindElements(OpenQA.Selenium.By.XPath("//iframe"));
+            var iframeElement = iframeElements[iframeIndex];
+            _safari.SwitchTo().Frame(iframeElement);
+
+            var iframeRefreshedElements = _safari.FindElements(OpenQA.Selenium.By.XPath("//a"));
+            var link = iframeRefreshedElements[linkIndex];
+            className = link.GetAttribute("class");
+
+            return className;
+        }
+
+        public override void RunScript(string scriptToRun)
+        {
+            _safari.ExecuteScript(scriptToRun);
+        }
+
+        public override ElementProperties SelectList(Constraint find)
+        {
+            ElementProperties elementPro = new ElementProperties();
+            IWebElement webElement = _getChromeWebElement(find);
+            if (webElement != null)
+            {
+                elementPro.Element = webElement;
+                elementPro.Exists = true;
+            }
+            return elementPro;
+        }
+
+        public override void ShowWindow(WatiN.Core.Native.Windows.NativeMethods.WindowShowStyle windowShowStyle)
+        {
+        }
+
+        public override ElementProperties TextField(Constraint find)
+        {
+            ElementProperties elementPro = new ElementProperties();
+            IWebElement webElement = _getChromeWebElement(find);
+            if (webElement != null)
+            {
+                elementPro.Element = webElement;
+                elementPro.Exists = true;
+            }
+            return elementPro;
+        }
+
+        public override ElementProperties TextFieldIFrame(int iframeIndex, Constraint find)
+        {
+            var iframeElements = _safari.FindElements(OpenQA.Selenium.By.XPath("//iframe"));
+            var iframeElement = iframeElements[iframeIndex];
+            _safari.SwitchTo().Frame(iframeElement);
+
+            ElementProperties elementPro = new ElementProperties();
+            IWebElement webElement = _getChromeWebElement(find);
+            if (webElement != null)
+            {
+                elementPro.Element = webElement;
+                elementPro.Exists = true;
+            }
+            return elementPro;
+        }
+
+        public override ElementProperties ButtonIFrame(int iframeIndex, Constraint find)
+        {
+            var iframeElements = _safari.FindElements(OpenQA.Selenium.By.XPath("//iframe"));
+            var iframeElement = iframeElements[iframeIndex];
+            _safari.SwitchTo().Frame(iframeElement);
+
+            ElementProperties elementPro = new ElementProperties();
+            IWebElement webElement = _getChromeWebElement(find);
+            if (webElement != null)
+            {
+                elementPro.Element = webElement;
+                elementPro.Exists = true;
+            }
+            return elementPro;
+        }
+
+        /// <summary>
+        /// Blocks the calling thread for the whole period with no early exit.
+        /// </summary>
+        private void _waitForPageToLoad(int milliseconds)
+        {
+            System.Threading.Thread.Sleep(milliseconds);
+        }
+
+        /// <summary>
+        /// Any failure reading the attribute gives an empty string instead of an exception.
+        /// </summary>
+        private string _getElementAttribute(IWebElement element, string attributeToGet)
+        {
+            string val = "";
+            try
+            {
+                val = element.GetAttribute(attributeToGet);
+            }
+            catch { }
+            return val;
+        }
+
+        /// <summary>
+        /// Keys are grouped by tag: inputs get 0..n-1, anchors start at n+1 and divs start one past
+        /// the last anchor key plus one. With 2 inputs and 3 anchors, the keys are inputs 0-1,
+        /// anchors 3-5 and divs 7 onward. The skipped numbers keep the groups apart, so callers
+        /// cannot assume the keys are contiguous.
+        /// </summary>
+        public override Dictionary<int, ElementProperties> Elements()
+        {
+            Dictionary<int, ElementProperties> elements = new Dictionary<int, ElementProperties>();
+            int addCounter = 0;
+            foreach (IWebElement webElement in _safari.FindElements(By.XPath("//input")))
+            {
+                IWebElement element = (IWebElement)webElement;
+                ElementProperties elementPro = new ElementProperties();
+                elementPro.Exists = true;
+                elementPro.Element = element;
+                elementPro.ElementType = element.GetType().ToString();
+                elementPro.ElementHTMLType = element.TagName;
+                elementPro.ElementAttributes = new Dictionary<string, string>();
+                elementPro.ElementAttributes.Add("Type", _getElementAttribute(element, "type"));
+                elementPro.ElementAttributes.Add("Name", _getElementAttribute(element, "name"));
+                elementPro.ElementAttributes.Add("ID", _getElementAttribute(element, "id"));
+                elementPro.ElementAttributes.Add("ClassName", _getElementAttribute(element, "class"));
+                elementPro.ElementAttributes.Add("Style", _getElementAttribute(element, "style"));
+                elementPro.ElementAttributes.Add("Value", _getElementAttribute(element, "value"));
+                elementPro.ElementAttributes.Add("Click", _getElementAttribute(element, "click"));
+                elementPro.ElementAttributes.Add("Change", _getElementAttribute(element, "change"));
+                elementPro.ElementAttributes.Add("Href", _getElementAttribute(element, "href"));
+                elements.Add(addCounter, elementPro);
+                addCounter += 1;
+            }
+            int anchorAddCounter = addCounter + 1;
+            foreach (IWebElement webElement in _safari.FindElements(By.XPath("//a")))
+            {
+                IWebElement element = (IWebElement)webElement;
+                ElementProperties elementPro = new ElementProperties();
+                elementPro.Exists = true;
+                elementPro.Element = element;
+                elementPro.ElementType = element.GetType().ToString();
+                elementPro.ElementHTMLType = element.TagName;
+                elementPro.ElementAttributes = new Dictionary<string, string>();
+                elementPro.ElementAttributes.Add("Type", _getElementAttribute(element, "type"));
+                elementPro.ElementAttributes.Add("Name", _getElementAttribute(element, "name"));
+                elementPro.ElementAttributes.Add("ID", _getElementAttribute(element, "id"));
+                elementPro.ElementAttributes.Add("ClassName", _getElementAttribute(element, "class"));
+                elementPro.ElementAttributes.Add("Style", _getElementAttribute(element, "style"));
+                elementPro.ElementAttributes.Add("Value", _getElementAttribute(element, "value"));
+                elementPro.ElementAttributes.Add("Click", _getElementAttribute(element, "click"));
+                elementPro.ElementAttributes.Add("Change", _getElementAttribute(element, "change"));
+                elementPro.ElementAttributes.Add("Href", _getElementAttribute(element, "href"));
+                elements.Add(anchorAddCounter, elementPro);
+                anchorAddCounter += 1;
+            }
+            int divAddCounter = anchorAddCounter + 1;
+            foreach (IWebElement webElement in _safari.FindElements(By.XPath("//div")))
+            {
+                IWebElement element = (IWebElement)webElement;
+                ElementProperties elementPro = new ElementProperties();
+                elementPro.Exists = true;
+                elementPro.Element = element;
+                elementPro.ElementType = element.GetType().ToString();
+                elementPro.ElementHTMLType = element.TagName;
+                elementPro.ElementAttributes = new Dictionary<string, string>();
+                elementPro.ElementAttributes.Add("Type", _getElementAttribute(element, "type"));
+                elementPro.ElementAttributes.Add("Name", _getElementAttribute(element, "name"));
+                elementPro.ElementAttributes.Add("ID", _getElementAttribute(element, "id"));
+                elementPro.ElementAttributes.Add("ClassName", _getElementAttribute(element, "class"));
+                elementPro.ElementAttributes.Add("Style", _getElementAttribute(element, "style"));
+                elementPro.ElementAttributes.Add("Value", _getElementAttribute(element, "value"));
+                elementPro.ElementAttributes.Add("Click", _getElementAttribute(element, "click"));
+                elementPro.ElementAttributes.Add("Change", _getElementAttribute(element, "change"));
+                elementPro.ElementAttributes.Add("Href", _getElementAttribute(element, "href"));
+                elements.Add(divAddCounter, elementPro);
+                divAddCounter += 1;
+            }
+
+            return elements;
+        }
+
+        public override string GetIFrameAttributeValue(int iframeIndex, string attributeName)
+        {
+            string val = "";
+            var iframeElements = _safari.FindElements(OpenQA.Selenium.By.XPath("//iframe"));
+            var iframeElement = iframeElements[iframeIndex];
+            _safari.SwitchTo().Frame(iframeElement);
+            try
+            {
+                val = iframeElement.GetAttribute(attributeName);
+            }
+            catch { }
+            return val;
+        }
+
+        public override ElementProperties RadioButton(Constraint find)
+        {
+            ElementProperties elementPro = new ElementProperties();
+            IWebElement webElement = _getChromeWebElement(find);
+            if (webElement != null)
+            {
+                elementPro.Element = webElement;
+                elementPro.Exists = true;
+            }
+            return elementPro;
+        }
+
+        /// <summary>
+        /// Kills every chrome and chromedriver process on the machine, not just ones this wrapper
+        /// started. Any failure, including the driver dispose, returns false, and the remaining
+        /// kills are skipped.
+        /// </summary>
+        public override bool Dispose()
+        {
+            try
+            {
+                _safari.Dispose();
+
+                System.Diagnostics.Process[] procs = System.Diagnostics.Process.GetProcessesByName("chrome");
+                foreach (System.Diagnostics.Process proc in procs)
+                {
+                    proc.Kill();
+                }
+                procs = System.Diagnostics.Process.GetProcessesByName("chromedriver");
+                foreach (System.Diagnostics.Process proc in procs)
+                {
+                    proc.Kill();
+                }
+            }
+            catch
+            {
+                return false;
+            }
+            return true;
+        }
+    }
+}

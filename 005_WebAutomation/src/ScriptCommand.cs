@@ -1,0 +1,239 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Data;
+
+using System.Windows.Forms;
+
+using MSScriptControl;
+
+
+
+namespace WebAutomation
+{
+    /// <summary>
+    /// Runs a VBScript condition whose parenthesised parts are other test steps, replacing each
+    /// with that step's true or false result.
+    /// </summary>
+    public class ScriptCommand : CommandBase
+    {
+
+        private WebAutomation.Browsers.WebBrowserObject _browserObject;
+        private string[] _commandParameters;
+        private string _url;
+        private string _testRepo;
+        private string _testResultLocation;
+        private string _dbConnString;
+        private DataSet _dataFromDB;
+        private TestLineResult _testLineResult;
+
+
+
+        public ScriptCommand(WebAutomation.Browsers.WebBrowserObject browserObject)
+        {
+            this.Initialize(browserObject);
+        }
+
+
+
+
+        /// <summary>
+        /// The call arguments are stored in fields so that nested steps run from
+        /// GetCorrectExecuteStatement get the same context.
+        /// </summary>
+        public override bool ExecuteCommand(WebAutomation.Browsers.WebBrowserObject browserObject, string[] parameter, string url, string testRepo, string testResultLocation, string dbConnString, ref System.Data.DataSet dataFromDB, ref TestLineResult testLineResult, ref bool stopTest, WebAutoUtils.ITestDataExceptionRules testDataExceptionRules)
+        {
+            this._browserObject = browserObject;
+            this._commandParameters = parameter;
+            this._url = url;
+            this._testRepo = testRepo;
+            this._testResultLocation = testResultLocation;
+            this._dbConnString = dbConnString;
+            this._dataFromDB = dataFromDB;
+            this._testLineResult = testLineResult;
+
+            string commandName = parameter[0];
+            
+
+
+
+            testLineResult.LineCommand = commandName;
+
+            testLineResult.LineParameter = parameter[1];
+            
+            if (this.BrowserObject == null) { this.BrowserObject = browserObject; }
+
+
+            string fieldValue = parameter[1];
+            bool returnValue = false;
+
+            // An empty script fails the line without marking it a framework error.
+            if (String.IsNullOrEmpty(fieldValue))
+            {
+                _testLineResult.LineMessage = "Error.You must specify script to execute.";
+                _testLineResult.LinePassed = false;
+            }
+            else
+            {
+                fieldValue = this.GetCorrectExecuteStatement(parameter[1],testDataExceptionRules);
+
+          
+                try
+                {
+                    // MSScriptControl is a COM component, so it needs a 32-bit process and its COM
+                    // registration.
+                    MSScriptControl.ScriptControl sc = new MSScriptControl.ScriptControl();
+                    sc.Language = "VBScript";
+                    sc.AllowUI = true;
+
+                    switch (commandName.ToLower())
+                    {
+                        //------------------
+                        case "exec":
+                            {
+                                sc.AddCode(fieldValue);
+                                object[] runParameters = new object[] { 0 };
+                                // The script must define ExecScript, which is produced by
+                                // GetCorrectExecuteStatement, and its result must convert to
+                                // Boolean.
+                                returnValue = System.Convert.ToBoolean(sc.Run("ExecScript", ref runParameters));
+                                _testLineResult.LinePassed = returnValue; 
+                                
+                                break;
+
+                            }
+                           
+                    }
+                }
+                catch (Exception ex)
+                {
+                    _testLineResult.IsFrameworkError = true;
+                    testLineResult.LineMessage = "Error." + ex.Message + "." + ex.StackTrace;
+                    _testLineResult.LinePassed = false;
+                }
+            }
+
+
+            return _testLineResult.LinePassed;
+        }
+
+
+        /// <summary>
+        /// Rewrites a condition into VBScript. For example, "if ('Valid?btn|id') then true else
+        /// false end if" becomes a function that returns true or false.
+        /// </summary>
+        public virtual string GetCorrectExecuteStatement(string execStatement, WebAutoUtils.ITestDataExceptionRules testDataExceptionRules)
+        {
+            string rtnString = execStatement;
+            string fieldValue = execStatement;
+            string[] items;
+            Dictionary<string, string> d = new Dictionary<string, string>();
+            string keyOrValueExists = "";
+            string keyOrValueExists1 = "";
+            string keyOrValueExists2 = "";
+            string keyOrValueExists3 = "";
+            string keyOrValueExists4 = "";
+            string keyOrValueExists5 = "";
+            string rtnStringEx = "";
+
+            string execStatement1 = execStatement;
+
+            // Splitting on spaces means a step must have no spaces inside it, or its key is cut
+            // short.
+            string[] itms = execStatement1.Split(' ');
+            foreach (string item in itms)
+            {
+              
+               
+                    if (item.StartsWith("("))
+                    {
+                        // This checks the raw token, but the key that gets added has the brackets
+                        // removed; a repeated step makes Add throw.
+                        if (!d.ContainsKey(item))
+                        {
+                            string key1 = item;
+                            string[] keytp1 = key1.Split(')');
+                            string key = keytp1[0].Replace("(", "");
+
+                            d.Add(key, "");
+                        }
+                    }
+                
+            }
+
+
+            Dictionary<string, string> newD = new Dictionary<string, string>();
+
+
+            foreach (KeyValuePair<string, string> row in d)
+            {
+                //'COMMAND ? PARAMETER'
+                //GetMySQLDataCommand?Select max(OptyNo) AS NewOptyNo from optyentry ?COLUMN?NewOptyNo|Excel[22]
+                //('Valid ? btnSearchSubOptyIssues : id', 'btnSearchSubOptyIssues', 'TestMode-3', 'Production-1')
+
+                string key = row.Key;
+                // Each key must contain '?', or indexing the second slot throws.
+                string[] commandsAndParams = key.Split('?');
+
+                string cmdName = commandsAndParams[0].Replace("'","");
+                string cmdParas = commandsAndParams[1].Replace("'", "");
+                string[] parameters = cmdParas.Split('|');
+
+                // Nested steps share the outer TestLineResult, so their command and message
+                // overwrite the outer line's.
+                ICommand testCommand = TestCommands.GetTestCommand(cmdName, null);
+                bool stopTest = false;
+                bool passed = TestCommands.DoExecuteTestCommand(testCommand, _browserObject, parameters, _url, _testRepo, _testResultLocation, _dbConnString, ref _dataFromDB, ref _testLineResult, ref stopTest, testDataExceptionRules);
+
+                newD.Add(row.Key, passed.ToString().ToLower());
+
+            }
+
+            d = new Dictionary<string, string>();
+            d = newD;
+
+            foreach (KeyValuePair<string, string> row in d)
+            {
+                // Keys that start with a quote are given a quoted result.
+                if (row.Key.StartsWith("'"))
+                {
+                    fieldValue = fieldValue.Replace(row.Key, "'" + row.Value + "'");
+                }
+                else
+                {
+                    fieldValue = fieldValue.Replace(row.Key, row.Value);
+                }
+            }
+
+            // All brackets are removed, including any inside literal script text.
+            fieldValue = fieldValue.Replace("(", "").Replace(")", "");
+
+            // Line breaks are inserted because VBScript needs the result on its own line after
+            // "then" in a block If.
+            if (fieldValue.Contains("then true"))
+                fieldValue = fieldValue.Replace("then true", "then \ntrue\n");
+            if (fieldValue.Contains("then false"))
+                fieldValue = fieldValue.Replace("then false", "then \nfalse\n");
+            if (fieldValue.Contains("return true"))
+                fieldValue = fieldValue.Replace("return true", "\nreturn true\n");
+            if (fieldValue.Contains("return false"))
+                fieldValue = fieldValue.Replace("return false", "\nreturn false\n");
+             
+            fieldValue = fieldValue.Replace("else", "\nelse\n").Replace("end if", "\nend if\n").Replace("(", "").Replace(")", "");
+
+            rtnString = "Function ExecScript(val)";
+            // "return" becomes an assignment to the function name, which is how VBScript returns a
+            // value.
+            rtnString += "\n\n" + fieldValue.Replace("return", "ExecScript=");
+            // No line break comes before "End function", so the script must end with a line break,
+            // for example one added by an "end if" replacement.
+            rtnString += "End function";
+
+            return rtnString;
+        }
+
+
+     
+
+    }
+}

@@ -1,0 +1,125 @@
+using System;
+using System.Linq;
+using System.Data;
+using WebAutomation.Browsers;
+using WebAutoUtils;
+
+namespace WebAutomation
+{
+    /// <summary>
+    /// Handles "Variable" steps. Only "set" does anything; other sub-commands leave the result
+    /// untouched.
+    /// </summary>
+    public class VariableCommand : CommandBase
+    {
+        public VariableCommand(WebBrowserObject browserObject)
+        {
+            Initialize(browserObject);
+        }
+
+        public override bool ExecuteCommand(WebBrowserObject browserObject, string[] parameter, string url, string testRepo,
+                                                string testResultLocation, string dbConnString, ref DataSet dataFromDB,
+                                                ref TestLineResult testLineResult, ref bool stopTest, ITestDataExceptionRules testDataExceptionRules)
+        {
+
+            string sub_command = parameter[0];
+
+            try 
+	        {	        
+            testLineResult.LineCommand = sub_command;
+            testLineResult.LineParameter = parameter[1];
+
+            if (BrowserObject == null)
+                BrowserObject = browserObject;
+
+            string variableName = "";
+            string variableValue = "";
+            switch (sub_command.ToLower())
+            {
+                case "set":
+
+                    // A drive path such as "C:\" is masked as "~\" so that splitting on ':' keeps
+                    // the path whole; the mask is undone in the value.
+                    parameter[1] = parameter[1].Replace(":\\", "~\\");
+                    variableName = parameter[1].Split(':')[0];
+                    // Month detection is a substring test, so names like "Market" or "Decimal"
+                    // also take this route.
+                    if (this._isDateTimeVariable(parameter[1]))
+                    {
+                        //Got a date/time string.  It has : in it which will cause problems
+                        //Need to separate the variableName, : and variableValue
+                        string someFoo = parameter[1];
+
+                        // This also removes any repeat of the name from the value. Every ':'
+                        // becomes '!', and the name/value separator is put back by replacing the
+                        // first ":!" pair.
+                        string part1 = someFoo.Replace(variableName, "").Replace(":", "!");
+                        parameter[1] = variableName + ":" + part1.Replace(":!", ":");
+                        parameter[1] = parameter[1].Replace(":!", ":"); 
+                    }
+                    // Only the text up to the next ':' is kept, so a value with a further colon is
+                    // cut off.
+                    variableValue = parameter[1].Split(':')[1];
+                    variableValue = variableValue.Replace("~\\", ":\\"); 
+                    if (variableValue.Contains("Excel["))
+                    {
+                        // "Excel[n]" is replaced by the cell read for row n.
+                        int excelRowIndex = Convert.ToInt32(variableValue.Replace("Excel[", "").Replace("]", ""));
+                        variableValue = TestFileReader.GetExcelColumnData(excelRowIndex); 
+                    }
+
+
+                    this.SetVariable(variableName, variableValue);
+                    testLineResult.LinePassed = true;
+
+                    break;
+
+                default:
+                    break;
+            }
+	        }
+	        catch (Exception ex)
+	        {
+                // Any failure is reported as a framework error, with the message and stack trace.
+                testLineResult.IsFrameworkError = true; 
+		        testLineResult.LineMessage = "Error." + ex.Message + "." + ex.StackTrace;
+                testLineResult.LinePassed = false;
+	        }
+            return testLineResult.LinePassed;
+        }
+
+        public virtual void SetVariable(string varName, string varValue)
+        {
+            TestCommands.SetVariable(varName, varValue); 
+        }
+
+        private bool _isDateTimeVariable(string varValue)
+        {
+            bool isDateTimeValue = (varValue.ToLower().Contains("jan") ||
+                                    varValue.ToLower().Contains("january") ||
+                                    varValue.ToLower().Contains("feb") ||
+                                    varValue.ToLower().Contains("february") ||
+                                    varValue.ToLower().Contains("mar") ||
+                                    varValue.ToLower().Contains("march") ||
+                                    varValue.ToLower().Contains("apr") ||
+                                    varValue.ToLower().Contains("april") ||
+                                    varValue.ToLower().Contains("may") ||
+                                    varValue.ToLower().Contains("jun") ||
+                                    varValue.ToLower().Contains("june") ||
+                                    varValue.ToLower().Contains("jul") ||
+                                    varValue.ToLower().Contains("july") ||
+                                    varValue.ToLower().Contains("aug") ||
+                                    varValue.ToLower().Contains("august") ||
+                                    varValue.ToLower().Contains("sep") ||
+                                    varValue.ToLower().Contains("september") ||
+                                    varValue.ToLower().Contains("oct") ||
+                                    varValue.ToLower().Contains("october") ||
+                                    varValue.ToLower().Contains("nov") ||
+                                    varValue.ToLower().Contains("november") ||
+                                    varValue.ToLower().Contains("dec") ||
+                                    varValue.ToLower().Contains("december"));
+            return isDateTimeValue; 
+        }
+
+    }
+}
