@@ -22,7 +22,7 @@ using WebAuto.DataModel;
 
 using WebAutoUtils;
 using System.Collections.Generic;
-using WebAutoUtils.DataObjects;
+using static WebAutoUtils.DataObjects;
 
 
 using WebAutomation;
@@ -1085,6 +1085,8 @@ namespace WebAuto
 
         private void dataGridView1_RowEnter(object sender, DataGridViewCellEventArgs e)
         {
+            // Mono raises RowEnter from Rows.Add before it fills the new row's cells.
+            if (dataGridView1.Rows[e.RowIndex].Cells[0].Value == null) return;
             var TestName = dataGridView1.Rows[e.RowIndex].Cells[0].Value.ToString();
             var totalTestRuns = 0;
               var totalPassedTests = 0;

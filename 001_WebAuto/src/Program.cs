@@ -4,7 +4,7 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Threading;
 using WebAuto.DataModel;
-using WebAuto.User_Controls;
+using WebAuto.UserControls;
 using System.Runtime.InteropServices;
 using WatiN.Core.Native.Windows;
 using WebAutomation;

@@ -18,37 +18,45 @@ namespace WebAuto.DataModel
             throw new System.Data.Entity.Infrastructure.UnintentionalCodeFirstException();
         }
 
-        public virtual int pr_SaveTestRun(string testName, string testFileName, string testFileLocation, System.Nullable<System.DateTime> runDate, string runStatus, string message)
+        public virtual int pr_SaveTestRun(string testName, string testFileName, string testFileLocation, System.Nullable<System.DateTime> runDate, string runStatus, string message, string resultsFolderLocation, string browser)
         {
             // A null argument still gets a parameter, typed but without a value, so the procedure
-            // always receives all six parameters and stores a database null.
+            // always receives all eight parameters and stores a database null.
             var testNameParameter = testName != null ?
-                new System.Data.Objects.ObjectParameter("testName", testName) :
-                new System.Data.Objects.ObjectParameter("testName", typeof(string));
+                new System.Data.Entity.Core.Objects.ObjectParameter("testName", testName) :
+                new System.Data.Entity.Core.Objects.ObjectParameter("testName", typeof(string));
     
             var testFileNameParameter = testFileName != null ?
-                new System.Data.Objects.ObjectParameter("testFileName", testFileName) :
-                new System.Data.Objects.ObjectParameter("testFileName", typeof(string));
+                new System.Data.Entity.Core.Objects.ObjectParameter("testFileName", testFileName) :
+                new System.Data.Entity.Core.Objects.ObjectParameter("testFileName", typeof(string));
     
             var testFileLocationParameter = testFileLocation != null ?
-                new System.Data.Objects.ObjectParameter("testFileLocation", testFileLocation) :
-                new System.Data.Objects.ObjectParameter("testFileLocation", typeof(string));
+                new System.Data.Entity.Core.Objects.ObjectParameter("testFileLocation", testFileLocation) :
+                new System.Data.Entity.Core.Objects.ObjectParameter("testFileLocation", typeof(string));
     
             var runDateParameter = runDate.HasValue ?
-                new System.Data.Objects.ObjectParameter("runDate", runDate) :
-                new System.Data.Objects.ObjectParameter("runDate", typeof(System.DateTime));
+                new System.Data.Entity.Core.Objects.ObjectParameter("runDate", runDate) :
+                new System.Data.Entity.Core.Objects.ObjectParameter("runDate", typeof(System.DateTime));
     
             var runStatusParameter = runStatus != null ?
-                new System.Data.Objects.ObjectParameter("runStatus", runStatus) :
-                new System.Data.Objects.ObjectParameter("runStatus", typeof(string));
+                new System.Data.Entity.Core.Objects.ObjectParameter("runStatus", runStatus) :
+                new System.Data.Entity.Core.Objects.ObjectParameter("runStatus", typeof(string));
     
             var messageParameter = message != null ?
-                new System.Data.Objects.ObjectParameter("message", message) :
-                new System.Data.Objects.ObjectParameter("message", typeof(string));
+                new System.Data.Entity.Core.Objects.ObjectParameter("message", message) :
+                new System.Data.Entity.Core.Objects.ObjectParameter("message", typeof(string));
+    
+            var resultsFolderLocationParameter = resultsFolderLocation != null ?
+                new System.Data.Entity.Core.Objects.ObjectParameter("resultsFolderLocation", resultsFolderLocation) :
+                new System.Data.Entity.Core.Objects.ObjectParameter("resultsFolderLocation", typeof(string));
+    
+            var browserParameter = browser != null ?
+                new System.Data.Entity.Core.Objects.ObjectParameter("browser", browser) :
+                new System.Data.Entity.Core.Objects.ObjectParameter("browser", typeof(string));
     
             // The return value is whatever ExecuteFunction reports for the procedure call, not the
             // new row's key.
-            return ((System.Data.Entity.Infrastructure.IObjectContextAdapter)this).ObjectContext.ExecuteFunction("pr_SaveTestRun", testNameParameter, testFileNameParameter, testFileLocationParameter, runDateParameter, runStatusParameter, messageParameter);
+            return ((System.Data.Entity.Infrastructure.IObjectContextAdapter)this).ObjectContext.ExecuteFunction("pr_SaveTestRun", testNameParameter, testFileNameParameter, testFileLocationParameter, runDateParameter, runStatusParameter, messageParameter, resultsFolderLocationParameter, browserParameter);
         }
     }
 }

@@ -12,9 +12,8 @@ namespace TestWebAutomation
             options.IntroduceInstabilityByIgnoringProtectedModeSettings = true;
             OpenQA.Selenium.IWebDriver driver = new OpenQA.Selenium.IE.InternetExplorerDriver(options);
 
-            // WebAuto drives this browser instance.
-            WebAuto auto = new WebAuto(driver);
-            auto.RunTest();
+            WebAuto auto = new WebAuto(args[0]);
+            auto.RunTest(null, null, null, null, false, null, WebAutoUtils.General.GetExceptionRules());
         }
     }
 }

@@ -9,7 +9,6 @@ using System.Data.SqlClient;
 using WatiN.Core;
 using WebAutoUtils;
 
-using WebAutomation.Properties;
 using System.Linq;
 using WebAutomation.Browsers;
 
@@ -247,7 +246,7 @@ namespace WebAutomation
                 }
                 catch { }
 
-                valueOne = TestCommands.GetDataVariable(sqlcmd, dataTableIndex, row, col);
+                valueOne = TestCommands.GetDataVariable(sqlcmd, row, col, dataTableIndex);
             }
 
             if (valueTwo.Contains("Variable"))
@@ -274,7 +273,7 @@ namespace WebAutomation
                 }
                 catch { }
 
-                valueTwo = TestCommands.GetDataVariable(sqlcmd, dataTableIndex, row, col);
+                valueTwo = TestCommands.GetDataVariable(sqlcmd, row, col, dataTableIndex);
 
             }
 

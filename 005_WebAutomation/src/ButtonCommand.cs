@@ -7,7 +7,6 @@ using System.Security.Principal;
 using System.Data.SqlClient;
 using WatiN.Core;
 using WebAutoUtils;
-using WebAutomation.Properties;
 using WebAutomation.Browsers;
 
 

@@ -3,7 +3,6 @@ using System.Threading;
 using System.Data;
 using WatiN;
 using WatiN.Core;
-using WebAutomation.WatiN.Forms;
 using WebAutomation.Browsers;
 using WebAutoUtils;
 

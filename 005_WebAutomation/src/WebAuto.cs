@@ -142,11 +142,13 @@ namespace WebAutomation
                         string line;
                         _testLines = "";
 
+                        // Lines are joined with CR LF, the separator TestFileReader strips, on
+                        // every platform.
                         using (System.IO.StreamReader aa = new System.IO.StreamReader(file))
                         {
                             while ((line = aa.ReadLine()) != null)
                             {
-                                _testLines = _testLines + line + Environment.NewLine;
+                                _testLines = _testLines + line + "\r\n";
                             }
                             TestLines.Add(c, _testLines);
                             aa.Close();
@@ -181,7 +183,7 @@ namespace WebAutomation
                                 {
                                     while ((line = aa.ReadLine()) != null)
                                     {
-                                        fileContents = fileContents + line + Environment.NewLine;
+                                        fileContents = fileContents + line + "\r\n";
                                     }
 
                                     aa.Close();
@@ -206,7 +208,7 @@ namespace WebAutomation
                         {
                             while ((line = aa.ReadLine()) != null)
                             {
-                                _testLines = _testLines + line + Environment.NewLine;
+                                _testLines = _testLines + line + "\r\n";
                             }
 
                             aa.Close();
@@ -458,7 +460,7 @@ namespace WebAutomation
                             throw new Exception("The Data connection (" + sqlConnection + ") is not allowed.");
                         }
 
-                        if (!_testDataExceptionRules.IsDataConnectionAllowed(startUrl))
+                        if (!_testDataExceptionRules.IsStartURLAllowed(startUrl))
                         {
                             throw new Exception("The Start URL (" + startUrl + ") is not allowed.");
                         }

@@ -229,7 +229,7 @@ namespace WebAutomation.Browsers.Chrome
         public override void CaptureWebPageAsImage(string imageFileName, string imageQualityString, int imageQuality)
         {
             OpenQA.Selenium.Screenshot screenshot = ((OpenQA.Selenium.ITakesScreenshot)_chrome).GetScreenshot();
-            screenshot.SaveAsFile(imageFileName, System.Drawing.Imaging.ImageFormat.Jpeg);
+            screenshot.SaveAsFile(imageFileName, OpenQA.Selenium.ScreenshotImageFormat.Jpeg);
         }
 
         public override ElementProperties Element(WatiN.Core.Constraints.Constraint find)

@@ -34,10 +34,11 @@ namespace WebAutomation.Browsers.Safari
                 proc.Kill();
             }
             SafariOptions options = new SafariOptions();
-            // The driver is told to use port 8181; a second instance built while this one is alive
-            // would need that same port.
-            options.Port = 8181;                     
-            _safari = new SafariDriver(options);               
+            // The driver service is told to use port 8181; a second instance built while this one
+            // is alive would need that same port.
+            SafariDriverService service = SafariDriverService.CreateDefaultService();
+            service.Port = 8181;
+            _safari = new SafariDriver(service, options);               
         }
                 
         private void _highlightElement(IWebElement element)
@@ -197,7 +198,7 @@ namespace WebAutomation.Browsers.Safari
         public override void CaptureWebPageAsImage(string imageFileName, string imageQualityString, int imageQuality)
         {
             Screenshot screenshot = ((ITakesScreenshot)_safari).GetScreenshot();
-            screenshot.SaveAsFile(imageFileName, ImageFormat.Jpeg);
+            screenshot.SaveAsFile(imageFileName, ScreenshotImageFormat.Jpeg);
         }
 
         public override ElementProperties Element(Constraint find)
@@ -607,6 +608,175 @@ namespace WebAutomation.Browsers.Safari
                 return false;
             }
             return true;
+        }
+
+        public override void ButtonClick(object buttonField)
+        {
+            ((IWebElement)buttonField).Click();
+        }
+
+        public override void ButtonMouseDown(object buttonField)
+        {
+            new Actions(_safari).ClickAndHold((IWebElement)buttonField).Perform();
+        }
+
+        public override void ButtonMouseUp(object buttonField)
+        {
+            new Actions(_safari).Release((IWebElement)buttonField).Perform();
+        }
+
+        /// <summary>
+        /// Any value other than "true" or "on" (case-insensitive) unchecks the box.
+        /// </summary>
+        public override void CheckBoxCheck(object checkBox, string valueOrId)
+        {
+            IWebElement check = (IWebElement)checkBox;
+            if (check.Selected != (valueOrId.ToLower() == "true" || valueOrId.ToLower() == "on"))
+            {
+                check.Click();
+            }
+        }
+
+        public override void ElementClick(object element)
+        {
+            ((IWebElement)element).Click();
+        }
+
+        /// <summary>
+        /// A null element yields false, and so does one that has left the page since it was found.
+        /// </summary>
+        public override bool ElementExist(object element)
+        {
+            try
+            {
+                return element != null && ((IWebElement)element).TagName != null;
+            }
+            catch (StaleElementReferenceException)
+            {
+                return false;
+            }
+        }
+
+        public override string GetLinkAttributeValue(object link, string attributeToGet)
+        {
+            return ((IWebElement)link).GetAttribute(attributeToGet);
+        }
+
+        /// <summary>
+        /// index is 1-based and counts only links whose text matches case-insensitively. The
+        /// page's iframes are searched after the page, each counting afresh from 1; the driver
+        /// stays in the frame of the link found.
+        /// </summary>
+        public override ElementProperties GetLinkByText(string text, int index)
+        {
+            ElementProperties elementPro = _getLinkByText(_safari.FindElements(By.TagName("a")), text, index);
+            int frameCount = Frames().Count;
+            for (int frameIndex = 0; frameIndex < frameCount && !elementPro.Exists; frameIndex++)
+            {
+                _safari.SwitchTo().DefaultContent();
+                elementPro = _getLinkByText(FrameLinks(frameIndex).Values, text, index);
+            }
+            if (!elementPro.Exists)
+            {
+                _safari.SwitchTo().DefaultContent();
+            }
+            return elementPro;
+        }
+
+        private ElementProperties _getLinkByText(System.Collections.IEnumerable links, string text, int index)
+        {
+            ElementProperties elementPro = new ElementProperties();
+            int i = 1;
+            foreach (IWebElement link in links)
+            {
+                if (link.Text.ToLower() == text.ToLower())
+                {
+                    if (index == i)
+                    {
+                        elementPro.Element = link;
+                        elementPro.Exists = true;
+                        break;
+                    }
+                    i = i + 1;
+                }
+            }
+            return elementPro;
+        }
+
+        public override void KeyPressEnter(object textField, string keyName, WebBrowserObject browserObject)
+        {
+            ((IWebElement)textField).SendKeys(Keys.Enter);
+        }
+
+        public override void LinkClick(object link)
+        {
+            ((IWebElement)link).Click();
+        }
+
+        /// <summary>
+        /// The radio is always checked; valueOrId is not used.
+        /// </summary>
+        public override void RadioButtonCheck(object radioButton, string valueOrId)
+        {
+            IWebElement radio = (IWebElement)radioButton;
+            if (!radio.Selected)
+            {
+                radio.Click();
+            }
+        }
+
+        /// <summary>
+        /// Option values are compared case-insensitively with the trimmed value. An element that is
+        /// not a select list gets the value written directly, its onchange handler is fired, and
+        /// the selection counts as found.
+        /// </summary>
+        public override bool SelectListSelect(object element, string selectListValue)
+        {
+            IWebElement select = (IWebElement)element;
+            if (select.TagName.ToLower() != "select")
+            {
+                _safari.ExecuteScript("arguments[0].value=arguments[1];if(arguments[0].onchange){arguments[0].onchange();}", select, selectListValue);
+                return true;
+            }
+            foreach (IWebElement option in select.FindElements(By.TagName("option")))
+            {
+                if ((option.GetAttribute("value") ?? "").ToLower() == selectListValue.ToLower().Trim())
+                {
+                    option.Click();
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Read-only fields reject typed input, so their value is set by script; other fields are
+        /// cleared and typed into.
+        /// </summary>
+        public override void TypeText(object textField, string textValueToType, WebBrowserObject webBrowserObject)
+        {
+            IWebElement field = (IWebElement)textField;
+            if (!string.IsNullOrEmpty(field.GetAttribute("readonly")))
+            {
+                _safari.ExecuteScript("arguments[0].value=arguments[1];", field, textValueToType);
+            }
+            else
+            {
+                field.Clear();
+                field.SendKeys(textValueToType);
+            }
+        }
+
+        public override void WinFormType(int winHandle, string textBoxId, string textToType)
+        {
+        }
+
+        /// <summary>
+        /// The keys argument is ignored; this always does a plain reload.
+        /// </summary>
+        public override void Refresh(string keys)
+        {
+            _safari.Navigate().Refresh();
         }
     }
 }

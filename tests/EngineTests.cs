@@ -1,0 +1,295 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Tests.Support;
+using WebAutomation;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// Each script command run through WebAuto on the IE stand-in against pages served on
+    /// 127.0.0.1, its results read from TestResults and the results files.
+    /// </summary>
+    public class EngineTests : IDisposable
+    {
+        public const string FormPage = @"<html><body><h1>Shop form</h1>
+<form id='shop' action='/echo' method='post'>
+<input type='text' name='q' id='qid' />
+<input type='text' name='code' id='code' />
+<input type='text' name='city' id='city' />
+<input type='text' name='town' id='town' />
+<input type='checkbox' id='news' name='news' value='yes' />
+<input type='checkbox' id='terms' name='terms' value='agree' />
+<input type='radio' name='size' value='small' checked='checked' />
+<input type='radio' name='size' value='large' />
+<select id='colour' name='colour'><option value='red'>Red</option><option value='Blue'>Blue</option></select>
+<input type='submit' id='go' name='go' value='Send' />
+</form>
+<a id='next' href='/next.html'>Next</a> <a href='/one.html'>More</a> <a href='/two.html'>More</a>
+<div id='box' class='panel'>Box</div>
+</body></html>";
+
+        protected readonly PageServer Server = new PageServer()
+            .Page("form.html", FormPage)
+            .Page("next.html", "<html><body>Next page</body></html>")
+            .Page("one.html", "<html><body>Page one</body></html>")
+            .Page("two.html", "<html><body>Page two</body></html>");
+        protected readonly ScriptRun Run = new ScriptRun();
+
+        public void Dispose()
+        {
+            Server.Dispose();
+            Run.Dispose();
+        }
+
+        private ScriptRun Ie(params string[] commands) => Run.Run(Run.Header("ie", Server.At("form.html")), commands);
+
+        private static void AllPassed(ScriptRun run, int lines)
+        {
+            Assert.True(run.Lines.Count == lines && run.Lines.All(l => l.LinePassed && !l.IsFrameworkError), run.ToString());
+        }
+
+        [Fact]
+        public void Browser_Data_Redirect_Refresh()
+        {
+            Ie("Browser?Redirect|" + Server.At("two.html"), "Browser?Refresh", "Assert?PageContains|Page two");
+
+            AllPassed(Run, 4);
+            Assert.Equal("Open browser", Run.Lines[0].LineCommand);
+            Assert.Equal(new[] { "/form.html", "/two.html", "/two.html" }, Server.Requests.ToArray());
+        }
+
+        [Fact]
+        public void TextBox_Type_Value_Excel_Random_And_KeyPressEnter()
+        {
+            string csv = Path.Combine(Run.Folder, "data.csv");
+            File.WriteAllText(csv, "name,town\nAnn,Paris\n");
+            Run.Run(Run.Header("ie", Server.At("form.html"), excel: csv),
+                "TextBox?Type|qid:hello", "TextBox?Type|code:Random(PRE+drawn)", "TextBox?Type|city:Variable[drawn]",
+                "TextBox?Type|town:Excel[1]", "TextBox?KeyPressEnter|q");
+
+            AllPassed(Run, 6);
+            var posted = Server.Echoed;
+            Assert.Equal(new[] { "hello", "Paris" }, new[] { posted["q"], posted["town"] });
+            Assert.Matches("^[0-9]{4,7}$", posted["code"]);
+            Assert.Equal("PRE" + posted["code"], posted["city"]);
+        }
+
+        [Fact]
+        public void Button_MouseDown_MouseUp_Click_And_Missing()
+        {
+            Ie("Button?MouseDown|go", "Button?MouseUp|Send", "Button?Click|go", "Assert?PageContains|Echo", "Button?Click|go");
+
+            Assert.True(Run.Lines.Take(5).All(l => l.LinePassed), Run.ToString());
+            Assert.Equal("Send", Server.Echoed["go"]);
+            Assert.False(Run.Lines[5].LinePassed);
+            Assert.Equal("Could not find Button :go", Run.Lines[5].LineMessage);
+        }
+
+        [Fact]
+        public void WaitUntil_Time_PageLoads_Buttons_And_DivVisible()
+        {
+            Ie("WaitUntil?Time|WaitUntil300", "WaitUntil?PageLoads|now", "WaitUntil?ButtonIdExists|go",
+                "WaitUntil?ButtonValueExists|Send", "WaitUntil?ButtonNameExists|go", "WaitUntil?DivVisible|box");
+
+            Assert.True(Run.Lines.Take(6).All(l => l.LinePassed), Run.ToString());
+            Assert.True((Run.Lines[1].EndTime - Run.Lines[1].StartTime).TotalMilliseconds >= 300);
+            Assert.False(Run.Lines[6].LinePassed);
+            Assert.Equal("Could not find Div:box", Run.Lines[6].LineMessage);
+        }
+
+        [Fact]
+        public void Element_Exists_SelectValue_CheckBoxes_Radio_Click()
+        {
+            Ie("Element?Exists|panel", "Element?SelectValue|colour:blue", "Element?CheckBoxValue|yes:true",
+                "Element?CheckBoxId|terms:on", "Element?RadioValue|size:large", "Button?Click|go",
+                "Browser?Redirect|" + Server.At("form.html"), "Element?Click|next", "Assert?PageContains|Next page",
+                "Element?Exists|nothing");
+
+            Assert.True(Run.Lines.Take(10).All(l => l.LinePassed), Run.ToString());
+            var posted = Server.Echoed;
+            Assert.Equal(new[] { "Blue", "yes", "agree", "large" }, new[] { posted["colour"], posted["news"], posted["terms"], posted["size"] });
+            Assert.Equal("Could not find element :nothing", Run.Lines[10].LineMessage);
+        }
+
+        [Fact]
+        public void Link_Click_And_ClickText()
+        {
+            Ie("Link?Click|next", "Assert?PageContains|Next page", "Browser?Redirect|" + Server.At("form.html"),
+                "Link?ClickText|more|2", "Assert?PageContains|Page two", "Link?ClickText|More|1");
+
+            Assert.True(Run.Lines.Take(6).All(l => l.LinePassed), Run.ToString());
+            Assert.Equal("Could not find link with text :More", Run.Lines[6].LineMessage);
+        }
+
+        [Fact]
+        public void Picture_Capture_Writes_The_Jpeg()
+        {
+            Ie("Picture?Capture|shot|80");
+
+            AllPassed(Run, 2);
+            byte[] image = File.ReadAllBytes(Path.Combine(Run.PassFolders.Single(), "shot.jpg"));
+            Assert.Equal(new byte[] { 0xFF, 0xD8 }, image.Take(2).ToArray());
+        }
+
+        [Fact]
+        public void Variable_Set_Then_Used_In_Later_Lines()
+        {
+            Ie("Variable?Set|town:Paris", "TextBox?Type|q:Variable[town]", "Assert?AreEqual|Variable[town]:Paris", "Button?Click|go");
+
+            AllPassed(Run, 5);
+            Assert.Equal("Paris", Server.Echoed["q"]);
+        }
+
+        [Fact]
+        public void Assert_SubCommands_And_A_Failed_Pass()
+        {
+            Ie("Assert?AreEqual|same:same", "Assert?AreeNotEqual|one:two", "Assert?PageContains|shop FORM",
+                "Assert?PageNotContains|Checkout", "Assert?FileExists|" + Path.Combine(Run.Folder, "test.txt"), "Assert?AreEqual|one:two");
+
+            Assert.True(Run.Lines.Take(6).All(l => l.LinePassed), Run.ToString());
+            Assert.False(Run.Lines[6].LinePassed);
+            Assert.Equal("one does not equal two", Run.Lines[6].LineMessage);
+            Assert.EndsWith("_Failed", Run.PassFolders.Single());
+            Assert.Contains("Test FAILED", Run.ResultText);
+        }
+
+        [Fact]
+        public void Script_Exec_To_True_And_To_False()
+        {
+            Ie("Script??Exec~if (Assert?PageContains|Shop) then return true else return false end if",
+                "Script??Exec~if (Assert?PageContains|Absent) then return true else return false end if");
+
+            Assert.True(Run.Lines[1].LinePassed, Run.ToString());
+            Assert.False(Run.Lines[2].LinePassed);
+            Assert.False(Run.Lines[2].IsFrameworkError);
+        }
+
+        [Fact]
+        public void App_Run_Starts_The_Program()
+        {
+            string made = Path.Combine(Run.Folder, "app-ran.txt");
+            Ie("App?Run|/usr/bin/touch#" + made, "App?Run|/no/such/program");
+
+            Assert.True(Run.Lines[1].LinePassed, Run.ToString());
+            for (int i = 0; i < 50 && !File.Exists(made); i++) Thread.Sleep(100);
+            Assert.True(File.Exists(made));
+            Assert.True(Run.Lines[2].IsFrameworkError);
+        }
+
+        [Fact]
+        public void Test_Exec_Internal_Runs_The_Nested_Script()
+        {
+            string inner = Run.Write("inner.txt", Run.Header("ie", Server.At("one.html"), "Inner"), "Assert?PageContains|Page one");
+            Ie("Test?Exec|Internal|" + inner);
+
+            AllPassed(Run, 2);
+            Assert.Contains("/one.html", Server.Requests);
+            Assert.Contains(Run.ResultFiles, f => Path.GetFileName(f).StartsWith("Inner_") && File.ReadAllText(f).Contains("Test PASSED"));
+        }
+
+        [Fact]
+        public void IO_FileCopy_And_FileMove()
+        {
+            string source = Path.Combine(Run.Folder, "a.txt"), copies = Path.Combine(Run.Folder, "copies"), moved = Path.Combine(Run.Folder, "moved");
+            File.WriteAllText(source, "data");
+            Directory.CreateDirectory(copies);
+            Directory.CreateDirectory(moved);
+            Ie("IO?FileCopy|" + source + "|" + copies, "IO?FileMove|" + source + "|" + moved);
+
+            AllPassed(Run, 3);
+            Assert.Equal("data", File.ReadAllText(Path.Combine(copies, "a.txt")));
+            Assert.True(File.Exists(Path.Combine(moved, "a.txt")) && !File.Exists(source));
+        }
+
+        [Fact]
+        public void EndTest_End_Passes_And_Is_Recorded()
+        {
+            Ie("EndTest?End|now");
+
+            AllPassed(Run, 2);
+            Assert.Contains("End : now :  :  : True", Run.ResultText);
+            Assert.Contains("Test PASSED", Run.ResultText);
+        }
+
+        [Fact]
+        public void Excel_Script_Runs_One_Pass_Per_Row_Each_With_Its_Results_File()
+        {
+            string xlsx = Path.Combine(Run.Folder, "rows.csv");
+            File.WriteAllText(xlsx, "name\nAnn\nBob\n");
+            Run.Run(Run.Header("ie", Server.At("form.html"), excel: xlsx),
+                "TextBox?Type|q:Excel[0]", "Button?Click|go", "Assert?PageContains|Ann", "EndTest?End|row");
+
+            Assert.Equal(new[] { "Ann", "Bob" }, Server.Echoes.Select(e => e["q"]).ToArray());
+            string[] folders = Run.PassFolders;
+            Assert.Equal(2, folders.Length);
+            Assert.Contains("Test PASSED", File.ReadAllText(Directory.GetFiles(folders.Single(f => f.EndsWith("_0")), "*.txt").Single()));
+            Assert.Contains("Test FAILED", File.ReadAllText(Directory.GetFiles(folders.Single(f => f.EndsWith("_1_Failed")), "*.txt").Single()));
+        }
+
+        [Fact]
+        public void Record_Video_Leaves_VideoRecording_Avi()
+        {
+            Run.Run(Run.Header("ie", Server.At("form.html"), recordVideo: true), "WaitUntil?Time|2000");
+
+            AllPassed(Run, 2);
+            var video = new FileInfo(Path.Combine(Run.PassFolders.Single(), "VideoRecording.avi"));
+            Assert.True(video.Exists && video.Length > 0);
+        }
+
+        [Fact]
+        public void Chrome_Script_Runs_In_Chromium()
+        {
+            Chromium.UseUnprivilegedDriver();
+            try
+            {
+                string form = Server.At("form.html");
+                Run.Run(Run.Header("chrome", form),
+                    "TextBox?Type|q:hello", "Element?CheckBoxId|terms:on", "Element?SelectValue|colour:blue",
+                    "Picture?Capture|page", "Button?MouseDown|go", "Button?MouseUp|go", "Assert?PageContains|hello",
+                    "Browser?Redirect|" + form, "Button?Click|go", "Browser?Redirect|" + form, "TextBox?KeyPressEnter|q",
+                    "WaitUntil?Time|500", "Browser?Redirect|" + form, "Element?Click|next", "Assert?PageContains|Next page",
+                    "Browser?Redirect|" + form, "Link?ClickText|more|2", "Assert?PageContains|Page two", "EndTest?End|now");
+            }
+            finally
+            {
+                Chromium.EndUserProcesses();
+            }
+
+            AllPassed(Run, 20);
+            var posted = Server.Echoes.First();
+            Assert.Equal(new[] { "hello", "agree", "Blue" }, new[] { posted["q"], posted["terms"], posted["colour"] });
+            Assert.Equal(3, Server.Echoes.Count);
+            Assert.Equal(new byte[] { 0xFF, 0xD8 }, File.ReadAllBytes(Path.Combine(Run.PassFolders.Single(), "page.jpg")).Take(2).ToArray());
+            Assert.Contains("Test PASSED", Run.ResultText);
+        }
+
+        [Theory]
+        [InlineData("ie", "http://www.live-shop.com", "", "The Start URL (http://www.live-shop.com) is not allowed.")]
+        [InlineData("", "{form}", "", "The browser type has not been specified in either the test file or the config file.")]
+        [InlineData("ie", "{form}", "Bogus?Do|it", "The Command (Bogus) is not recognized.")]
+        [InlineData("safari", "{form}", "", "Safari is currently not supported in this version.")]
+        public void Refused_Runs_End_As_Framework_Errors(string browser, string startUrl, string command, string message)
+        {
+            Run.Run(Run.Header(browser, startUrl.Replace("{form}", Server.At("form.html"))), command);
+
+            var error = Run.Lines.Last();
+            Assert.True(error.IsFrameworkError && !error.LinePassed, Run.ToString());
+            Assert.Contains(message, error.LineMessage);
+        }
+
+        [Fact]
+        public void LinkFinder_Lists_A_Pages_Links_To_A_Domain()
+        {
+            Server.Page("links.html", "<html><body><a href='http://Example.com/a' id='x'>A</a> <a href='/local'>L</a> <a href='https://example.com/b'>B</a></body></html>");
+
+            var links = new LinkFinderClass().FindLinksToDomainOnWebPage(Server.At("links.html"), "example.COM").ToList();
+
+            Assert.Equal(new[] { "A", "B" }, links.Select(l => l.InnerText).ToArray());
+            Assert.Equal("x", links[0].Attributes["id"]);
+        }
+    }
+}
