@@ -344,7 +344,7 @@ namespace WebAuto
                        
                     }
                     MessageBox.Show("Test created successfully.The test will initialy fail.Please edit the test to Assert for correct values.");
-                    System.Diagnostics.Process.Start(new ProcessStartInfo("notepad.exe") { Arguments = dbTestFile });
+                    System.Diagnostics.Process.Start(new ProcessStartInfo("notepad.exe") { Arguments = "\"" + dbTestFile + "\"" });
   
                 }
                 else

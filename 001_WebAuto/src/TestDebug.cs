@@ -366,6 +366,7 @@ namespace WebAuto
                                     sTmp = sTmp + ", Change:" + element.Value.ElementAttributes["Change"];
                                     sTmp = sTmp + ", Href:" + element.Value.ElementAttributes["Href"];
                                     treeView1.Nodes["BrowserObject3"].Nodes.Add(new TreeNode(sTmp));
+                                    sTmp = "";
                                 }
                             }
                             catch { }
@@ -472,7 +473,7 @@ namespace WebAuto
                     tbox.Dock = DockStyle.Fill;
                     tbox.BorderStyle = BorderStyle.FixedSingle;
                     tbox.Text = strLine;
-                    table.Controls.Add(tbox, 2, iCount);
+                    table.Controls.Add(tbox, 1, iCount);
 
 
 
@@ -575,6 +576,7 @@ namespace WebAuto
             button2.Enabled = true;
             btnPause.Enabled = true;
             btnStop.Enabled = true;
+            _isRunToCompletion = false;
             _runTest();
 
         }

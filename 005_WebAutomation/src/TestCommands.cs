@@ -294,6 +294,10 @@ namespace WebAutomation
             // example, a variable step's "set" becomes "VariableCommand:set".
             testLineResult.LineSubCommand = iCommand.GetType().ToString().Replace("WebAutomation.", "") + ":" + testLineResult.LineSubCommand;
 
+            // Published in a static field so other code can read the result of the most recent
+            // step, the post-command event's handler included.
+            TestLineResult = testLineResult;
+
             #region Fire the post test command events
 
             if (doFirePostTestCommandEvent)
@@ -305,9 +309,6 @@ namespace WebAutomation
 
             #endregion
 
-            // Published in a static field so other code can read the result of the most recent
-            // step.
-            TestLineResult = testLineResult;
             return testLineResult;
         }
 
