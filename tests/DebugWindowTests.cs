@@ -6,6 +6,7 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
 using Tests.Support;
+using static Tests.Support.Forms;
 using WebAuto;
 using WebAutomation;
 using Xunit;
@@ -23,17 +24,7 @@ namespace Tests
 
         public void Dispose() => _boxes.Dispose();
 
-        static T Find<T>(Form form, string name) where T : Control => (T)form.Controls.Find(name, true).Single();
-
         bool Highlighted(Form form, int line) => Find<TextBox>(form, "Line_" + line).BackColor == Color.Yellow;
-
-        /// <summary>Pumps the window's messages until done() or the timeout.</summary>
-        void WaitFor(Func<bool> done, int seconds = 60)
-        {
-            var until = DateTime.Now.AddSeconds(seconds);
-            while (!done() && DateTime.Now < until) { Application.DoEvents(); Thread.Sleep(50); }
-            Assert.True(done(), "timed out");
-        }
 
         /// <summary>Pumps for a while and checks the run stays paused on the line.</summary>
         void StaysPausedOn(TestDebug form, int line, string nextVariable)

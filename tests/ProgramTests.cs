@@ -9,6 +9,7 @@ using System.Threading;
 using System.Windows.Forms;
 using System.Windows.Forms.DataVisualization.Charting;
 using Tests.Support;
+using static Tests.Support.Forms;
 using WebAuto;
 using WebAuto.DataModel;
 using WebAutomation.Browsers.IE;
@@ -109,13 +110,6 @@ namespace Tests
         static void Call(object form, string handler, EventArgs e = null, object sender = null) =>
             form.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { sender ?? form, e ?? EventArgs.Empty });
 
-        static void WaitFor(Func<bool> done, int seconds = 120)
-        {
-            var until = DateTime.Now.AddSeconds(seconds);
-            while (!done() && DateTime.Now < until) { Application.DoEvents(); Thread.Sleep(50); }
-            Assert.True(done(), "timed out");
-        }
-
         [Fact]
         public void MainWindow_LoadsTheFolder_RunsTheCheckedTestsInTurn_ColoursAndSavesThem()
         {
@@ -159,7 +153,7 @@ namespace Tests
                     Assert.Contains("running", status.Text);
                     Call(form, "btnExit_Click");
                     Assert.Equal("You cannot exit because tests are running!!", answers.Seen.Last());
-                    WaitFor(() => form.ListOfTestsToRun.Count == 0 && status.Text.Contains("Completed") && form.WindowState == FormWindowState.Normal);
+                    WaitFor(() => form.ListOfTestsToRun.Count == 0 && status.Text.Contains("Completed") && form.WindowState == FormWindowState.Normal, 120);
                 }
 
                 Assert.Equal("Passed", rows[pass].Cells[1].Value);

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Tests.Support;
+using static Tests.Support.Forms;
 using WebAuto;
 using Xunit;
 
@@ -62,8 +63,6 @@ namespace Tests
             _boxes.Dispose();
             _run.Dispose();
         }
-
-        static T Find<T>(Form form, string name) where T : Control => (T)form.Controls.Find(name, true).Single();
 
         static void Click(Form form, string button) => Find<Button>(form, button).PerformClick();
 

@@ -213,12 +213,18 @@ CREATE TEMP TABLE sysdatabases(name nvarchar(128) COLLATE NOCASE, dbid smallint,
         }
         catch (Exception ex)
         {
-            var e = ToSqlError(ex);
-            Console.WriteLine($"[{_spid}] error {e.Number}: {e.Message}");
-            o.Message(true, e.Number, 16, e.Message, e.Proc);
+            ReportError(ex, o);
             status = 2;
         }
         o.Done(0xFD, status, 0, 0);
+    }
+
+    /// <summary>Logs the failure and sends it as SQL Server's ERROR token.</summary>
+    void ReportError(Exception ex, Tokens o)
+    {
+        var e = ToSqlError(ex);
+        Console.WriteLine($"[{_spid}] error {e.Number}: {e.Message}");
+        o.Message(true, e.Number, 16, e.Message, e.Proc);
     }
 
     /// <summary>An RPC: sp_executesql with its parameters, or a kept procedure by name.</summary>
@@ -234,9 +240,7 @@ CREATE TEMP TABLE sysdatabases(name nvarchar(128) COLLATE NOCASE, dbid smallint,
         }
         catch (Exception ex)
         {
-            var e = ToSqlError(ex);
-            Console.WriteLine($"[{_spid}] error {e.Number}: {e.Message}");
-            o.Message(true, e.Number, 16, e.Message, e.Proc);
+            ReportError(ex, o);
             status = 2;
         }
         o.Done(0xFE, status, 0, 0);

@@ -12,19 +12,7 @@ namespace WatiN.Core.Native.Windows
     {
         public enum WindowShowStyle : uint
         {
-            Hide = 0,
-            ShowNormal = 1,
-            ShowMinimized = 2,
-            ShowMaximized = 3,
-            Maximize = 3,
-            ShowNormalNoActivate = 4,
-            Show = 5,
-            Minimize = 6,
-            ShowMinNoActivate = 7,
-            ShowNoActivate = 8,
-            Restore = 9,
-            ShowDefault = 10,
-            ForceMinimized = 11
+            ShowMaximized = 3
         }
     }
 }
@@ -33,7 +21,7 @@ namespace WatiN.Core.UtilityClasses
 {
     public class CaptureWebPage
     {
-        public enum ImageCodecs { Bmp, Gif, Jpeg, Png, Tiff }
+        public enum ImageCodecs { Jpeg }
 
         private readonly DomContainer _domContainer;
 
