@@ -243,23 +243,27 @@ namespace Tests
         [Fact]
         public void Chrome_Script_Runs_In_Chromium()
         {
+            // A click that leaves the page returns before the next page loads; scripts wait.
+            const string Wait = "WaitUntil?Time|500";
             Chromium.UseUnprivilegedDriver();
             try
             {
                 string form = Server.At("form.html");
                 Run.Run(Run.Header("chrome", form),
                     "TextBox?Type|q:hello", "Element?CheckBoxId|terms:on", "Element?SelectValue|colour:blue",
-                    "Picture?Capture|page", "Button?MouseDown|go", "Button?MouseUp|go", "Assert?PageContains|hello",
-                    "Browser?Redirect|" + form, "Button?Click|go", "Browser?Redirect|" + form, "TextBox?KeyPressEnter|q",
-                    "WaitUntil?Time|500", "Browser?Redirect|" + form, "Element?Click|next", "Assert?PageContains|Next page",
-                    "Browser?Redirect|" + form, "Link?ClickText|more|2", "Assert?PageContains|Page two", "EndTest?End|now");
+                    "Picture?Capture|page", "Button?MouseDown|go", "Button?MouseUp|go", Wait,
+                    "Assert?PageContains|hello", "Browser?Redirect|" + form, "Button?Click|go", Wait,
+                    "Browser?Redirect|" + form, "TextBox?KeyPressEnter|q", Wait,
+                    "Browser?Redirect|" + form, "Element?Click|next", Wait, "Assert?PageContains|Next page",
+                    "Browser?Redirect|" + form, "Link?ClickText|more|2", Wait, "Assert?PageContains|Page two",
+                    "EndTest?End|now");
             }
             finally
             {
                 Chromium.EndUserProcesses();
             }
 
-            AllPassed(Run, 20);
+            AllPassed(Run, 24);
             var posted = Server.Echoes.First();
             Assert.Equal(new[] { "hello", "agree", "Blue" }, new[] { posted["q"], posted["terms"], posted["colour"] });
             Assert.Equal(3, Server.Echoes.Count);
