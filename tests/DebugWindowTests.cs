@@ -71,6 +71,7 @@ namespace Tests
                     Assert.Contains(elements, e => e.StartsWith("INPUT Type:text Name:q, ID:qid"));
                     Assert.All(elements, e => Assert.Single(Regex.Matches(e, " Type:").Cast<Match>()));
                     Assert.Contains(tree.Nodes["BrowserObjectTestLine"].Nodes.Cast<TreeNode>(), n => n.Text.StartsWith("Parameters : ") && n.Text.Contains("a" + id));
+                    Assert.Contains(tree.Nodes["BrowserObjectTestLine"].Nodes.Cast<TreeNode>(), n => n.Text == "Number : 2");
 
                     // Step runs on; Pause, pressed while line 4 runs, holds the run after it.
                     Find<Button>(form, "btnStepNext").PerformClick();

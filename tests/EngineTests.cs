@@ -29,7 +29,7 @@ namespace Tests
 <input type='submit' id='go' name='go' value='Send' />
 </form>
 <a id='next' href='/next.html'>Next</a> <a href='/one.html'>More</a> <a href='/two.html'>More</a>
-<div id='box' class='panel'>Box</div>
+<div id='box' class='panel' style='display:inline'>Box</div>
 </body></html>";
 
         protected readonly PageServer Server = new PageServer()
@@ -93,12 +93,13 @@ namespace Tests
         public void WaitUntil_Time_PageLoads_Buttons_And_DivVisible()
         {
             Ie("WaitUntil?Time|WaitUntil300", "WaitUntil?PageLoads|now", "WaitUntil?ButtonIdExists|go",
-                "WaitUntil?ButtonValueExists|Send", "WaitUntil?ButtonNameExists|go", "WaitUntil?DivVisible|box");
+                "WaitUntil?ButtonValueExists|Send", "WaitUntil?ButtonNameExists|go", "WaitUntil?DivVisible|box",
+                "WaitUntil?DivVisible|nowhere");
 
-            Assert.True(Run.Lines.Take(6).All(l => l.LinePassed), Run.ToString());
+            Assert.True(Run.Lines.Take(7).All(l => l.LinePassed), Run.ToString());
             Assert.True((Run.Lines[1].EndTime - Run.Lines[1].StartTime).TotalMilliseconds >= 300);
-            Assert.False(Run.Lines[6].LinePassed);
-            Assert.Equal("Could not find Div:box", Run.Lines[6].LineMessage);
+            Assert.False(Run.Lines[7].LinePassed);
+            Assert.Equal("Could not find Div:nowhere", Run.Lines[7].LineMessage);
         }
 
         [Fact]
@@ -219,15 +220,15 @@ namespace Tests
         public void Excel_Script_Runs_One_Pass_Per_Row_Each_With_Its_Results_File()
         {
             string xlsx = Path.Combine(Run.Folder, "rows.csv");
-            File.WriteAllText(xlsx, "name\nAnn\nBob\n");
+            File.WriteAllText(xlsx, "name\nAnn\nAnna\nBob\n");
             Run.Run(Run.Header("ie", Server.At("form.html"), excel: xlsx),
                 "TextBox?Type|q:Excel[0]", "Button?Click|go", "Assert?PageContains|Ann", "EndTest?End|row");
 
-            Assert.Equal(new[] { "Ann", "Bob" }, Server.Echoes.Select(e => e["q"]).ToArray());
+            Assert.Equal(new[] { "Ann", "Anna", "Bob" }, Server.Echoes.Select(e => e["q"]).ToArray());
             string[] folders = Run.PassFolders;
-            Assert.Equal(2, folders.Length);
-            Assert.Contains("Test PASSED", File.ReadAllText(Directory.GetFiles(folders.Single(f => f.EndsWith("_0")), "*.txt").Single()));
-            Assert.Contains("Test FAILED", File.ReadAllText(Directory.GetFiles(folders.Single(f => f.EndsWith("_1_Failed")), "*.txt").Single()));
+            Assert.Equal(3, folders.Length);
+            Assert.Contains("Test PASSED", File.ReadAllText(Directory.GetFiles(folders.Single(f => f.EndsWith("_1")), "*.txt").Single()));
+            Assert.Contains("Test FAILED", File.ReadAllText(Directory.GetFiles(folders.Single(f => f.EndsWith("_2_Failed")), "*.txt").Single()));
         }
 
         [Fact]

@@ -73,7 +73,7 @@ namespace WebAuto
                 string frameworkErrorMessage = "";
                 // Besides setting the flags, this call saves a run record to the database, so one
                 // record is written per entry in the loop.
-                _testStatus(TestResults, ref isFailed, ref isFrameworkErr, ref failErrorMessage, ref frameworkErrorMessage, kvp.Key.TestFileName, kvp.Key.TestResultsFolder, kvp.Key.TestBrowser);
+                _testStatus(TestResults.Where(t => t.Key.TestFileName == kvp.Key.TestFileName).ToDictionary(t => t.Key, t => t.Value), ref isFailed, ref isFrameworkErr, ref failErrorMessage, ref frameworkErrorMessage, kvp.Key.TestFileName, kvp.Key.TestResultsFolder, kvp.Key.TestBrowser);
 
                 Console.WriteLine("--------------------------------------------------------------------------------");
                 string strTestPassedFailed = String.Format("{0} : Test PASSED", kvp.Key.TestName);

@@ -296,6 +296,7 @@ namespace WebAutomation
 
             // Published in a static field so other code can read the result of the most recent
             // step, the post-command event's handler included.
+            testLineResult.LineNumber = lineNumber;
             TestLineResult = testLineResult;
 
             #region Fire the post test command events

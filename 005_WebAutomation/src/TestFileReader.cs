@@ -230,8 +230,8 @@ namespace WebAutomation
         }
 
         /// <summary>
-        /// Removes only key 0, so callers read the current row at index 0; other keys are not
-        /// renumbered. With data rows 0..2, a call leaves keys 1 and 2.
+        /// Removes the current row, the lowest key left, so the next pass reads the next row;
+        /// other keys are not renumbered. With data rows 0..2, a call leaves keys 1 and 2.
         /// </summary>
         public static void RemoveExcelData()
         {
@@ -241,7 +241,7 @@ namespace WebAutomation
                 {
                     int count = ExcelDataList.Count;
 
-                    int keyToRemove = 0;
+                    int keyToRemove = ExcelDataList.Keys.Min();
                     if (count > 0)
                     {
                         HasRemoveExcelDataBeenCalled = true;

@@ -39,8 +39,6 @@ namespace WebAutomation
                 switch (sub_command.ToLower())
                 {
                     case "divvisible":
-                        // IsDivVisible always returns false, so this step always fails with "Could
-                        // not find Div".
                         if (this.IsDivVisible(parameter[1]))
                         {
                             this.WaitUntilDivIsVisible(parameter[1]);
@@ -102,17 +100,15 @@ namespace WebAutomation
             bool divExists = false;
             object foundDiv = null;
             foundDiv = BrowserObject.Div(Find.ById(divID));
-            bool foundIt = false; 
             if (foundDiv == null)
             {
                 foundDiv = BrowserObject.Div(Find.ByName(divID));
             }
-            else
+            if (foundDiv == null)
             {
                 foundDiv = BrowserObject.Div(Find.ByValue(divID));
-                if (foundDiv != null)
-                    foundIt = true; 
             }
+            divExists = foundDiv != null;
 
 
             return divExists; 
