@@ -23,18 +23,21 @@ namespace Tests
     /// </summary>
     public class ProgramTests
     {
-        static readonly string Exe = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../001_WebAuto/bin/Debug/net48/WebAuto.exe"));
+        static readonly string Root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
+        static readonly string Exe = Path.Combine(Root, "001_WebAuto/bin/Debug/net48/WebAuto.exe");
 
         static string NewId() => Guid.NewGuid().ToString("N").Substring(0, 8);
 
-        static string ConsoleRun(string test)
+        /// <summary>Runs a program as the README does: under mono, MONO_IOMAP=all, stubs/bin on PATH.</summary>
+        static string ConsoleRun(string test, string exe = null)
         {
-            var start = new ProcessStartInfo("mono", "\"" + Exe + "\" \"" + test + "\"")
+            var start = new ProcessStartInfo("mono", "\"" + (exe ?? Exe) + "\" \"" + test + "\"")
             {
                 UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true,
                 WorkingDirectory = Path.GetDirectoryName(test)
             };
             start.EnvironmentVariables["MONO_IOMAP"] = "all";
+            start.EnvironmentVariables["PATH"] = Path.Combine(Root, "stubs/bin") + ":" + Environment.GetEnvironmentVariable("PATH");
             using (var process = Process.Start(start))
             {
                 var error = process.StandardError.ReadToEndAsync();
@@ -52,27 +55,51 @@ namespace Tests
             {
                 string id = NewId();
                 string passing = run.Write("pass.txt", run.Header("IE", pages.Url, "Pass" + id), "Assert?PageContains|Hello", "EndTest?End|true");
-                string failing = run.Write("fail.txt", run.Header("IE", pages.Url, "Fail" + id), "Assert?PageContains|Goodbye", "EndTest?End|true");
+                run.Write("fail.txt", run.Header("IE", pages.Url, "Fail" + id), "Assert?PageContains|Goodbye", "EndTest?End|true");
 
                 string passed = ConsoleRun(passing);
                 Assert.Contains("Running test :" + passing, passed);
                 Assert.Contains("Pass" + id + " : Test PASSED", passed);
                 Assert.Contains("PageContains(hello) : True", passed, StringComparison.OrdinalIgnoreCase);
 
-                string failed = ConsoleRun(failing);
-                Assert.Contains("Fail" + id + " : Test FAILED.", failed);
-                Assert.Contains("PageContains(goodbye) : False", failed, StringComparison.OrdinalIgnoreCase);
+                // A folder run gives each test its own verdict and record.
+                string both = ConsoleRun(run.Folder);
+                Assert.Contains("Pass" + id + " : Test PASSED", both);
+                Assert.Contains("Fail" + id + " : Test FAILED.", both);
+                Assert.Contains("PageContains(goodbye) : False", both, StringComparison.OrdinalIgnoreCase);
 
                 // Saved under the header's file name; a run that did not pass gets "_Failed" on its folder.
                 var data = new Data();
-                var passRun = Assert.Single(data.GetTestRuns("Pass" + id));
-                Assert.Equal("Passed", passRun.RunStatus);
-                Assert.Equal("IE", passRun.Browser);
-                Assert.False(passRun.ResultsFolderLocation.EndsWith("_Failed"));
+                Assert.All(data.GetTestRuns("Pass" + id), passRun =>
+                {
+                    Assert.Equal("Passed", passRun.RunStatus);
+                    Assert.Equal("IE", passRun.Browser);
+                    Assert.False(passRun.ResultsFolderLocation.EndsWith("_Failed"));
+                });
+                Assert.Equal(2, data.GetTestRuns("Pass" + id).Count());
                 var failRun = Assert.Single(data.GetTestRuns("Fail" + id));
                 Assert.Equal("Failed", failRun.RunStatus);
                 Assert.EndsWith("_Failed", failRun.ResultsFolderLocation);
                 Assert.Contains("goodbye", failRun.Message, StringComparison.OrdinalIgnoreCase);
+            }
+        }
+
+        [Fact]
+        public void TestWebAutomation_StartsIEsDriverOnTheStandIn_RunsTheScript_AndLeavesNoDriver()
+        {
+            using (var pages = new PageServer().Page("/", "<html><body><p>Hello</p></body></html>"))
+            using (var run = new ScriptRun())
+            {
+                string test = run.Write("ie.txt", run.Header("IE", pages.Url, "Driven" + NewId()), "Assert?PageContains|Hello", "EndTest?End|true");
+                ConsoleRun(test, Path.Combine(Root, "004_TestWebAutomation/bin/Debug/net48/TestWebAutomation.exe"));
+
+                Assert.Contains("Test PASSED", File.ReadAllText(Directory.GetFiles(Assert.Single(run.PassFolders), "*.txt").Single()));
+                // The driver stand-in ends with the program that started it.
+                WaitFor(() => !Directory.GetDirectories("/proc").Any(p =>
+                {
+                    try { return File.ReadAllText(p + "/cmdline").Contains("IEDriverServer"); }
+                    catch (IOException) { return false; }
+                }), 10);
             }
         }
 
