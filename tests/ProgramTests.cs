@@ -70,13 +70,14 @@ namespace Tests
 
                 // Saved under the header's file name; a run that did not pass gets "_Failed" on its folder.
                 var data = new Data();
-                Assert.All(data.GetTestRuns("Pass" + id), passRun =>
+                var passRuns = data.GetTestRuns("Pass" + id).ToList();
+                Assert.Equal(2, passRuns.Count);
+                Assert.All(passRuns, passRun =>
                 {
                     Assert.Equal("Passed", passRun.RunStatus);
                     Assert.Equal("IE", passRun.Browser);
                     Assert.False(passRun.ResultsFolderLocation.EndsWith("_Failed"));
                 });
-                Assert.Equal(2, data.GetTestRuns("Pass" + id).Count());
                 var failRun = Assert.Single(data.GetTestRuns("Fail" + id));
                 Assert.Equal("Failed", failRun.RunStatus);
                 Assert.EndsWith("_Failed", failRun.ResultsFolderLocation);

@@ -6,7 +6,6 @@
 // program that started it ends.
 using System.Net;
 using System.Text;
-using System.Text.Json;
 using System.Text.Json.Nodes;
 
 namespace IEDriverServer;
@@ -66,14 +65,12 @@ static class Program
         else if (method == "POST" && path.Length == 1 && path[0] == "session")
         {
             string id = Guid.NewGuid().ToString();
-            lock (Sessions) Sessions.Add(id);
+            Sessions.Add(id);
             Reply(context, 200, new JsonObject { ["sessionId"] = id, ["capabilities"] = Asked(body) });
         }
         else if (method == "DELETE" && path.Length == 2 && path[0] == "session")
         {
-            bool known;
-            lock (Sessions) known = Sessions.Remove(path[1]);
-            if (known)
+            if (Sessions.Remove(path[1]))
                 Reply(context, 200, null);
             else
                 Error(context, 404, "invalid session id", "No session " + path[1]);
