@@ -287,6 +287,20 @@ namespace Tests
         }
 
         [Fact]
+        public void A_Refused_Test_Files_Its_Own_Error_And_Leaves_The_Test_Before_It_Passed()
+        {
+            string ok = Run.Write("ok.txt", Run.Header("ie", Server.At("form.html"), "Ok"), "Assert?PageContains|Box");
+            string saf = Run.Write("saf.txt", Run.Header("safari", Server.At("form.html"), "Saf"));
+
+            Run.RunFile(ok + "," + saf);
+
+            var okLines = Run.Results.Where(t => t.Key.TestFileName == "Ok").SelectMany(t => t.Value.Values).SelectMany(l => l).ToList();
+            Assert.True(okLines.Count == 2 && okLines.All(l => l.LinePassed && !l.IsFrameworkError), Run.ToString());
+            var error = Run.Results.Where(t => t.Key.TestFileName == "Saf").SelectMany(t => t.Value.Values).SelectMany(l => l).Single();
+            Assert.Contains("Safari is currently not supported", error.LineMessage);
+        }
+
+        [Fact]
         public void LinkFinder_Lists_A_Pages_Links_To_A_Domain()
         {
             Server.Page("links.html", "<html><body><a href='http://Example.com/a' id='x'>A</a> <a href='/local'>L</a> <a href='https://example.com/b'>B</a></body></html>");

@@ -549,6 +549,7 @@ namespace WebAutomation
                     }
                     catch (Exception ex)
                     {
+                        testLineResult = new TestLineResult();
                         TestFileReader.RemoveExcelData();
                         testLineResult.IsFrameworkError = true;
                         testLineResult.LinePassed = false;
