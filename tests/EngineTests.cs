@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -294,9 +295,11 @@ namespace Tests
 
             Run.RunFile(ok + "," + saf);
 
-            var okLines = Run.Results.Where(t => t.Key.TestFileName == "Ok").SelectMany(t => t.Value.Values).SelectMany(l => l).ToList();
+            List<TestLineResult> LinesOf(string test) =>
+                Run.Results.Where(t => t.Key.TestFileName == test).SelectMany(t => t.Value.Values).SelectMany(l => l).ToList();
+            var okLines = LinesOf("Ok");
             Assert.True(okLines.Count == 2 && okLines.All(l => l.LinePassed && !l.IsFrameworkError), Run.ToString());
-            var error = Run.Results.Where(t => t.Key.TestFileName == "Saf").SelectMany(t => t.Value.Values).SelectMany(l => l).Single();
+            var error = LinesOf("Saf").Single();
             Assert.Contains("Safari is currently not supported", error.LineMessage);
         }
 
