@@ -33,10 +33,12 @@ namespace Tests
         {
             File.WriteAllText(Path.Combine(_run.Folder, "items.sql"), "SELECT Name, Price FROM Items WHERE Id >= #Id ORDER BY Id");
 
+            // A second query under the same DataSet name replaces the first one's rows.
             Run("DataExecCells", _db, "Data?Exec|items.sql:[#Id=2]:ds1", "Assert?AreEqual|Data[ds1,0,1,0]:Plum",
-                "Assert?AreEqual|Data[ds1,0,0,1]:2.25", "Variable?Set|item:Data[ds1,1,0]", "Assert?AreEqual|Variable[item]:Plum");
+                "Assert?AreEqual|Data[ds1,0,0,1]:2.25", "Variable?Set|item:Data[ds1,1,0]", "Assert?AreEqual|Variable[item]:Plum",
+                "Data?Exec|items.sql:[#Id=3]:ds1", "Assert?AreEqual|Data[ds1,0,0,0]:Plum");
 
-            Assert.True(_run.Lines.Count == 6 && _run.Lines.All(l => l.LinePassed), _run.ToString());
+            Assert.True(_run.Lines.Count == 8 && _run.Lines.All(l => l.LinePassed), _run.ToString());
             Assert.Contains("Id >= 2", _run.Lines[1].LineSubCommand);
         }
 

@@ -37,7 +37,11 @@ namespace Tests
             .Page("form.html", FormPage)
             .Page("next.html", "<html><body>Next page</body></html>")
             .Page("one.html", "<html><body>Page one</body></html>")
-            .Page("two.html", "<html><body>Page two</body></html>");
+            .Page("two.html", "<html><body>Page two</body></html>")
+            .Page("framed.html", "<html><body><h1>Top text</h1><iframe src='/f1.html'></iframe><iframe src='/f2.html'></iframe></body></html>")
+            .Page("f1.html", "<html><body>Frame one <a id='dup' href='/one.html'>Go</a></body></html>")
+            .Page("f2.html", "<html><body>Frame two <a id='dup' href='/two.html'>Go</a></body></html>")
+            .Page("frameform.html", "<html><body><form action='/echo' method='post'><input type='text' name='q'/><input type='submit' id='go' value='Send'/></form><iframe src='/f1.html'></iframe></body></html>");
         protected readonly ScriptRun Run = new ScriptRun();
 
         public void Dispose()
@@ -140,10 +144,13 @@ namespace Tests
         [Fact]
         public void Variable_Set_Then_Used_In_Later_Lines()
         {
-            Ie("Variable?Set|town:Paris", "TextBox?Type|q:Variable[town]", "Assert?AreEqual|Variable[town]:Paris", "Button?Click|go");
+            Ie("Variable?Set|town:Paris", "TextBox?Type|q:Variable[town]", "Assert?AreEqual|Variable[town]:Paris",
+                "Variable?Set|site1:http://shop.example/a", "TextBox?Type|city:Variable[site1]", "TextBox?Type|town:10:45", "Button?Click|go");
 
-            AllPassed(Run, 5);
-            Assert.Equal("Paris", Server.Echoed["q"]);
+            AllPassed(Run, 8);
+            // Values keep their colons, and a name may end in digits.
+            var posted = Server.Echoed;
+            Assert.Equal(new[] { "Paris", "http://shop.example/a", "10:45" }, new[] { posted["q"], posted["city"], posted["town"] });
         }
 
         [Fact]
@@ -163,11 +170,14 @@ namespace Tests
         public void Script_Exec_To_True_And_To_False()
         {
             Ie("Script??Exec~if (Assert?PageContains|Shop) then return true else return false end if",
+                "Script??Exec~if ('Assert?PageContains|Shop') then return true else return false end if",
+                "Script??Exec~if (Assert?PageContains|Shop) and (Assert?PageContains|Shop) then return true else return false end if",
                 "Script??Exec~if (Assert?PageContains|Absent) then return true else return false end if");
 
-            Assert.True(Run.Lines[1].LinePassed, Run.ToString());
-            Assert.False(Run.Lines[2].LinePassed);
-            Assert.False(Run.Lines[2].IsFrameworkError);
+            // A quoted step and a step written twice are run like any other.
+            Assert.True(Run.Lines.Skip(1).Take(3).All(l => l.LinePassed), Run.ToString());
+            Assert.False(Run.Lines[4].LinePassed);
+            Assert.False(Run.Lines[4].IsFrameworkError);
         }
 
         [Fact]
@@ -233,13 +243,41 @@ namespace Tests
         }
 
         [Fact]
-        public void Record_Video_Leaves_VideoRecording_Avi()
+        public void Record_Video_Leaves_VideoRecording_Avi_In_Each_Pass()
         {
-            Run.Run(Run.Header("ie", Server.At("form.html"), recordVideo: true), "WaitUntil?Time|2000");
+            Run.Run(Run.Header("ie", Server.At("form.html"), iterations: 2, recordVideo: true), "WaitUntil?Time|2000");
 
-            AllPassed(Run, 2);
-            var video = new FileInfo(Path.Combine(Run.PassFolders.Single(), "VideoRecording.avi"));
-            Assert.True(video.Exists && video.Length > 0);
+            AllPassed(Run, 4);
+            Assert.Equal(2, Run.PassFolders.Length);
+            Assert.All(Run.PassFolders, folder =>
+            {
+                var video = new FileInfo(Path.Combine(folder, "VideoRecording.avi"));
+                Assert.True(video.Exists && video.Length > 0, folder);
+            });
+        }
+
+        [Fact]
+        public void Configured_Iterations_Apply_When_The_Script_Sets_None()
+        {
+            Run.RunFile(Run.Write("test.txt", Run.Header("ie", Server.At("form.html"), iterations: 0), "Assert?PageContains|Box"),
+                new WebAutomation.WebAuto.TestConfiguration { DefaultIterations = 2 });
+
+            AllPassed(Run, 4);
+            Assert.Equal(2, Run.PassFolders.Length);
+        }
+
+        [Fact]
+        public void Frames_Are_Read_With_The_Page_And_A_Link_Click_Takes_The_First_Frames_Link()
+        {
+            string framed = Server.At("framed.html");
+            Run.Run(Run.Header("ie", framed), "Assert?PageContains|Top text", "Assert?PageContains|Frame one", "Link?Click|dup");
+
+            AllPassed(Run, 4);
+            Assert.Contains("/one.html", Server.Requests);
+            Assert.DoesNotContain("/two.html", Server.Requests);
+
+            Run.Run(Run.Header("ie", framed), "Assert?PageNotContains|Frame one");
+            Assert.False(Run.Lines[1].LinePassed, Run.ToString());
         }
 
         [Fact]
@@ -258,6 +296,8 @@ namespace Tests
                     "Browser?Redirect|" + form, "TextBox?KeyPressEnter|q", Wait,
                     "Browser?Redirect|" + form, "Element?Click|next", Wait, "Assert?PageContains|Next page",
                     "Browser?Redirect|" + form, "Link?ClickText|more|2", Wait, "Assert?PageContains|Page two",
+                    // A lookup after one that found its element in a frame searches the page again.
+                    "Browser?Redirect|" + Server.At("frameform.html"), "Element?Exists|dup", "TextBox?Type|q:framed", "Button?Click|go", Wait,
                     "EndTest?End|now");
             }
             finally
@@ -265,10 +305,11 @@ namespace Tests
                 Chromium.EndUserProcesses();
             }
 
-            AllPassed(Run, 24);
+            AllPassed(Run, 29);
             var posted = Server.Echoes.First();
             Assert.Equal(new[] { "hello", "agree", "Blue" }, new[] { posted["q"], posted["terms"], posted["colour"] });
-            Assert.Equal(3, Server.Echoes.Count);
+            Assert.Equal(4, Server.Echoes.Count);
+            Assert.Equal("framed", Server.Echoed["q"]);
             Assert.Equal(new byte[] { 0xFF, 0xD8 }, File.ReadAllBytes(Path.Combine(Run.PassFolders.Single(), "page.jpg")).Take(2).ToArray());
             Assert.Contains("Test PASSED", Run.ResultText);
         }
@@ -292,8 +333,9 @@ namespace Tests
         {
             string ok = Run.Write("ok.txt", Run.Header("ie", Server.At("form.html"), "Ok"), "Assert?PageContains|Box");
             string saf = Run.Write("saf.txt", Run.Header("safari", Server.At("form.html"), "Saf"));
+            string ok2 = Run.Write("ok2.txt", Run.Header("ie", Server.At("form.html"), "Ok2"), "Assert?PageContains|Box");
 
-            Run.RunFile(ok + "," + saf);
+            Run.RunFile(ok + "," + saf + "," + ok2);
 
             List<TestLineResult> LinesOf(string test) =>
                 Run.Results.Where(t => t.Key.TestFileName == test).SelectMany(t => t.Value.Values).SelectMany(l => l).ToList();
@@ -301,6 +343,37 @@ namespace Tests
             Assert.True(okLines.Count == 2 && okLines.All(l => l.LinePassed && !l.IsFrameworkError), Run.ToString());
             var error = LinesOf("Saf").Single();
             Assert.Contains("Safari is currently not supported", error.LineMessage);
+            // The results file of the test after it lists that test's own lines and verdict.
+            string ok2Results = File.ReadAllText(Run.ResultFiles.Single(f => Path.GetFileName(f).StartsWith("Ok2_")));
+            Assert.Contains("Test PASSED", ok2Results);
+            Assert.DoesNotContain("Safari", ok2Results);
+        }
+
+        [Fact]
+        public void A_Refused_Run_Opens_Its_End_Url_Only_When_The_Rules_Allow_It()
+        {
+            // IExplore.exe, which the engine starts with the end URL, notes the address it gets.
+            string bin = Path.Combine(Run.Folder, "bin"), opened = Path.Combine(Run.Folder, "opened.txt"), path = Environment.GetEnvironmentVariable("PATH");
+            Directory.CreateDirectory(bin);
+            File.WriteAllText(Path.Combine(bin, "IExplore.exe"), "#!/bin/sh\necho \"$1\" >> '" + opened + "'\n");
+            Process.Start("chmod", "+x " + Path.Combine(bin, "IExplore.exe")).WaitForExit();
+            Environment.SetEnvironmentVariable("PATH", bin + Path.PathSeparator + path);
+            try
+            {
+                // The start URL is refused in each of the last two; the end URL only in the first.
+                string ok = Run.Write("ok.txt", Run.Header("ie", Server.At("form.html"), "Ok"), "Assert?PageContains|Box");
+                string refused = Run.Write("end.txt", Run.Header("ie", "http://www.live-shop.com", "End", endUrl: "http://www.live-shop.com/Checkout"));
+                string allowed = Run.Write("other.txt", Run.Header("ie", "http://www.live-shop.com", "Other", endUrl: Server.At("next.html")));
+                Run.RunFile(ok + "," + refused + "," + allowed);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", path);
+            }
+
+            for (int i = 0; i < 50 && !(File.Exists(opened) && File.ReadAllText(opened).Contains("next.html")); i++) Thread.Sleep(100);
+            Thread.Sleep(500);
+            Assert.Equal(new[] { Server.At("next.html") }, File.ReadAllLines(opened));
         }
 
         [Fact]

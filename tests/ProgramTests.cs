@@ -33,13 +33,15 @@ namespace Tests
         {
             var start = new ProcessStartInfo("mono", "\"" + (exe ?? Exe) + "\" \"" + test + "\"")
             {
-                UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true,
+                UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true, RedirectStandardInput = true,
                 WorkingDirectory = Path.GetDirectoryName(test)
             };
             start.EnvironmentVariables["MONO_IOMAP"] = "all";
             start.EnvironmentVariables["PATH"] = Path.Combine(Root, "stubs/bin") + ":" + Environment.GetEnvironmentVariable("PATH");
             using (var process = Process.Start(start))
             {
+                // Nothing is typed: a prompt for a key reads the end of input.
+                process.StandardInput.Close();
                 var error = process.StandardError.ReadToEndAsync();
                 string output = process.StandardOutput.ReadToEnd();
                 Assert.True(process.WaitForExit(120000), "WebAuto.exe did not end");
@@ -82,6 +84,14 @@ namespace Tests
                 Assert.Equal("Failed", failRun.RunStatus);
                 Assert.EndsWith("_Failed", failRun.ResultsFolderLocation);
                 Assert.Contains("goodbye", failRun.Message, StringComparison.OrdinalIgnoreCase);
+
+                // A header that names no browser, with a results folder not made yet: an error, and
+                // its results file in that folder's "_Failed" form.
+                string later = Path.Combine(run.Folder, "later"), none = Path.Combine(run.Folder, "none.txt");
+                File.WriteAllText(none, "Browser?Data|,None" + id + ",None" + id + ",A test," + pages.Url + "," + later + "," + run.Folder + ",,,1,,false>\n");
+                string error = ConsoleRun(none);
+                Assert.Contains("None" + id + " : Test ERROR.Critical error:System.Exception: The browser type has not been specified", error);
+                Assert.Contains("Test FAILED", File.ReadAllText(Directory.GetFiles(later + "_Failed", "*.txt").Single()));
             }
         }
 
@@ -174,6 +184,14 @@ namespace Tests
                 Assert.All(rows.Values, r => Assert.Equal("Waiting...", r.Cells[1].Value));
                 Assert.All(rows.Values, r => Assert.Equal("IE", r.Cells[5].Value));
 
+                // A declined run leaves nothing queued for the next one.
+                using (var answers = new Answerer("No"))
+                {
+                    Call(form, "btnRunTest_Click");
+                    Assert.Equal("Are you sure you want to run more than one test?", answers.Seen.Single());
+                }
+                Assert.Empty(form.ListOfTestsToRun);
+
                 using (var answers = new Answerer("Yes"))
                 {
                     Call(form, "btnRunTest_Click");
@@ -190,14 +208,15 @@ namespace Tests
                 Assert.Equal(System.Drawing.Color.Red, rows[fail].Cells[4].Style.BackColor);
                 Assert.Contains("goodbye", (string)rows[fail].Cells[4].Value, StringComparison.OrdinalIgnoreCase);
 
-                // Saved under the grid's file name: the chart and the row tooltip count those runs.
+                // Saved once, under the grid's file name: the chart and the row tooltip count those runs.
                 var data = new Data();
-                Assert.NotEmpty(data.GetTestRuns(pass));
+                Assert.Single(data.GetTestRuns(pass));
+                Assert.Single(data.GetTestRuns(fail));
                 Assert.All(data.GetTestRuns(pass), r => Assert.Equal("Passed", r.RunStatus));
                 Assert.All(data.GetTestRuns(fail), r => Assert.EndsWith("_Failed", r.ResultsFolderLocation));
                 int passes = data.GetTestRuns(pass).Count, failures = data.GetTestRuns(fail).Count;
 
-                // The chart is drawn from the saved counts (the batch's end saves each run once more).
+                // The chart is drawn from the saved counts.
                 form.GetType().GetMethod("_populateChart", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, null);
                 var chart = Get<Chart>(form, "chTestCommandTime");
                 Assert.Equal(passes, chart.Series[0].Points.Single(p => p.AxisLabel == pass).YValues[0]);
@@ -209,12 +228,12 @@ namespace Tests
                 Call(form, "dataGridView1_RowEnter", new DataGridViewCellEventArgs(0, rows[fail].Index));
                 Assert.Equal("Total Test Runs:" + failures + "\nTotal Passed:0\nTotal Failed:" + failures + "\nTotal Errors:0\n", rows[fail].Cells[0].ToolTipText);
 
-                // Double-clicking a row shows that test's saved runs.
+                // Double-clicking a row, on any of its cells, shows that test's saved runs.
                 var history = new List<string>();
                 using (new Answerer(look: f => history.AddRange(Get<DataGridView>(f, "dataGridView1").Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells["RunStatus"].Value))))
                 {
-                    grid.CurrentCell = rows[pass].Cells[0];
-                    Call(form, "dataGridView1_CellDoubleClick", new DataGridViewCellEventArgs(0, rows[pass].Index));
+                    grid.CurrentCell = rows[pass].Cells[1];
+                    Call(form, "dataGridView1_CellDoubleClick", new DataGridViewCellEventArgs(1, rows[pass].Index));
                 }
                 Assert.Equal(Enumerable.Repeat("Passed", passes), history);
 
@@ -227,6 +246,36 @@ namespace Tests
                     }
 
                 form.Dispose();
+            }
+        }
+
+        [Fact]
+        public void CreateExe_BuildsAProgramThatRunsTheTestWithTheLibraryCopiedBesideIt()
+        {
+            using (var pages = new PageServer().Page("/", "<html><body><p>Hello</p></body></html>"))
+            using (var run = new ScriptRun())
+            {
+                string test = run.Write("single.txt", run.Header("IE", pages.Url, "Single" + NewId()), "Assert?PageContains|Hello", "EndTest?End|true");
+                string folder = Environment.CurrentDirectory;
+                // The program's files, the library among them, are copied from its own folder.
+                Environment.CurrentDirectory = Path.GetDirectoryName(Exe);
+                try
+                {
+                    using (var form = new Form1())
+                    using (var answers = new Answerer())
+                    {
+                        form.GetType().GetMethod("_createTestExe", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { test });
+                        // Its one compiler warning does not make the build fail.
+                        Assert.EndsWith("successfully.", answers.Seen.Single());
+                    }
+                }
+                finally
+                {
+                    Environment.CurrentDirectory = folder;
+                }
+
+                Assert.Contains("Error Messages:No Errors", ConsoleRun(test, Path.Combine(run.Folder, "single", "single.exe")));
+                Assert.Contains("Test PASSED", File.ReadAllText(Directory.GetFiles(Assert.Single(run.PassFolders), "*.txt").Single()));
             }
         }
 

@@ -89,7 +89,7 @@ namespace Tests
 
         const string Procedures =
             "CREATE PROCEDURE pr_Types @Name varchar(3), @Note nvarchar(50), @Code char(2), @Body text, @Qty int, @Big bigint, " +
-            "@Price float, @Flag tinyint, @At datetime, @Day smalldatetime\nAS\nSELECT @Qty AS Qty, @Name AS Name";
+            "@Price float, @Flag tinyint, @At datetime, @Day smalldatetime, @On bit, @Cost decimal, @When date, @Tag nchar(4)\nAS\nSELECT @Qty AS Qty, @Name AS Name";
 
         [Fact]
         public void DbRecorder_ListsTheServersObjects_AndWritesAScriptAndATestThatRuns()
@@ -113,34 +113,36 @@ namespace Tests
 
             // Character and date values are quoted in the EXEC, numbers go in bare.
             Assert.Equal(new[] { "USE " + db, "", "GO", "",
-                "EXEC dbo.pr_Types @Name='#Name', @Note='#Note', @Code='#Code', @Body='#Body', @Qty=#Qty, @Big=#Big, @Price=#Price, @Flag=#Flag, @At='#At', @Day='#Day'" },
+                "EXEC dbo.pr_Types @Name='#Name', @Note='#Note', @Code='#Code', @Body='#Body', @Qty=#Qty, @Big=#Big, @Price=#Price, @Flag=#Flag, @At='#At', @Day='#Day', " +
+                "@On=#On, @Cost=#Cost, @When='#When', @Tag='#Tag'" },
                 File.ReadAllLines(Path.Combine(_run.Folder, "Test_pr_Types.sql")));
 
             string testFile = Path.Combine(_run.Folder, "TestDB_pr_Types.txt");
             var lines = File.ReadAllLines(testFile).Where(l => l != "").ToList();
             Assert.Equal("Browser?Data|IE,TestDB_pr_Types,TestDB_pr_Types.txt,some description,about:blank," + _run.ResultsFolder + @"\pr_Types," +
-                _run.Folder + ",Server=127.0.0.1;Database=" + db + ";User Id=webauto;Password=webauto;; Integrated Security=True,about:blank,1,,>", lines[0]);
+                _run.Folder + ",Server=127.0.0.1;Database=" + db + ";User Id=webauto;Password=webauto;,about:blank,1,,>", lines[0]);
             Assert.Equal("Data?Exec|Test_pr_Types.sql:[#Name=Variable[dataName]],[#Note=Variable[dataNote]],[#Code=Variable[dataCode]],[#Body=Variable[dataBody]]," +
-                "[#Qty=Variable[dataQty]],[#Big=Variable[dataBig]],[#Price=Variable[dataPrice]],[#Flag=Variable[dataFlag]],[#At=Variable[dataAt]],[#Day=Variable[dataDay]]:ds2>", lines[11]);
-            Assert.Equal(new[] { "Assert?AreEqual|Please enter a value to assert:Data[ds2,0,0]>", "EndTest?End|true" }, lines.Skip(12));
+                "[#Qty=Variable[dataQty]],[#Big=Variable[dataBig]],[#Price=Variable[dataPrice]],[#Flag=Variable[dataFlag]],[#At=Variable[dataAt]],[#Day=Variable[dataDay]]," +
+                "[#On=Variable[dataOn]],[#Cost=Variable[dataCost]],[#When=Variable[dataWhen]],[#Tag=Variable[dataTag]]:ds2>", lines[15]);
+            Assert.Equal(new[] { "Assert?AreEqual|Please enter a value to assert:Data[ds2,0,0]>", "EndTest?End|true" }, lines.Skip(16));
 
-            // A value per parameter by its type: text of up to the length (capped at 10, the loop adds
-            // one), a digit for numbers, 0 or 1 for tinyint, today for dates.
-            var values = lines.Skip(1).Take(10).Select(l => l.Substring("Variable?Set|data".Length).TrimEnd('>').Split(new[] { ':' }, 2))
+            // A value per parameter by its type: text of the length (capped at 10), a digit for
+            // numbers, 0 or 1 for tinyint and bit, today for dates.
+            var values = lines.Skip(1).Take(14).Select(l => l.Substring("Variable?Set|data".Length).TrimEnd('>').Split(new[] { ':' }, 2))
                 .ToDictionary(p => p[0], p => p[1]);
-            Assert.Matches("^[A-Za-z0-9]{4}$", values["Name"]);
-            Assert.Matches("^[A-Za-z0-9]{11}$", values["Note"]);
-            Assert.Matches("^[A-Za-z0-9]{3}$", values["Code"]);
-            Assert.Matches("^[A-Za-z0-9]{11}$", values["Body"]);
-            Assert.All(new[] { values["Qty"], values["Big"], values["Price"] }, v => Assert.Matches("^[0-9]$", v));
-            Assert.Matches("^[01]$", values["Flag"]);
+            Assert.Matches("^[A-Za-z0-9]{3}$", values["Name"]);
+            Assert.Matches("^[A-Za-z0-9]{10}$", values["Note"]);
+            Assert.Matches("^[A-Za-z0-9]{2}$", values["Code"]);
+            Assert.Matches("^[A-Za-z0-9]{10}$", values["Body"]);
+            Assert.Matches("^[A-Za-z0-9]{4}$", values["Tag"]);
+            Assert.All(new[] { values["Qty"], values["Big"], values["Price"], values["Cost"] }, v => Assert.Matches("^[0-9]$", v));
+            Assert.All(new[] { values["Flag"], values["On"] }, v => Assert.Matches("^[01]$", v));
             Assert.Equal(DateTime.Today, DateTime.ParseExact(values["At"], "dd MMM yyyy HH:mm:ss", CultureInfo.CurrentCulture).Date);
-            Assert.Equal(DateTime.Today.ToString("dd MMM yyyy"), values["Day"]);
+            Assert.All(new[] { values["Day"], values["When"] }, v => Assert.Equal(DateTime.Today.ToString("dd MMM yyyy"), v));
 
-            // Integrated Security cannot sign in here: with that one setting edited and a value to
-            // assert, the test runs the procedure with the generated values.
-            File.WriteAllText(testFile, File.ReadAllText(testFile).Replace("Integrated Security=True", "Integrated Security=False")
-                .Replace("Please enter a value to assert", values["Qty"]));
+            // The test signs in as the recorder did: with a value to assert, it runs the procedure
+            // with the generated values.
+            File.WriteAllText(testFile, File.ReadAllText(testFile).Replace("Please enter a value to assert", values["Qty"]));
             _run.RunFile(testFile);
             Assert.Contains(_run.Lines, l => l.LineCommand == "Exec");
             Assert.All(_run.Lines, l => Assert.True(l.LinePassed, _run.ToString()));

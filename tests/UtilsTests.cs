@@ -52,6 +52,7 @@ namespace Tests
                 {
                     new TestDataExceptionRules.DataExceptionRules { RuleName = TestDataExceptionRules.ExceptionRuleName.TestStartURL, NotAllowedValue = "http://a.com, http://live-shop.com" },
                     new TestDataExceptionRules.DataExceptionRules { RuleName = TestDataExceptionRules.ExceptionRuleName.TestExcelFile, NotAllowedValue = "a.xlsx, B-1.XLSX" },
+                    new TestDataExceptionRules.DataExceptionRules { RuleName = TestDataExceptionRules.ExceptionRuleName.DatabaseConnectionString, NotAllowedValue = "Data Source=prod,1433;Initial Catalog=Sales, Data Source=backup" },
                 }
             };
 
@@ -59,8 +60,11 @@ namespace Tests
             Assert.False(rules.IsExcelFileAllowed("b-1.xlsx"));
             // The Excel list keeps hyphens, unlike the URL and connection lists.
             Assert.True(rules.IsExcelFileAllowed("b1.xlsx"));
-            // No rule for connections or end URLs: everything passes.
+            // A listed connection may hold a comma itself (a server with its port).
+            Assert.False(rules.IsDataConnectionAllowed("Data Source=prod,1433;Initial Catalog=Sales"));
+            Assert.False(rules.IsDataConnectionAllowed("Data Source=backup"));
             Assert.True(rules.IsDataConnectionAllowed("Data Source=LIVESQL"));
+            // No rule for end URLs: everything passes.
             Assert.True(rules.IsEndOrFailURLAllowed("http://a.com"));
         }
     }

@@ -202,15 +202,16 @@ namespace WebAuto
                         string maxLen = Reader["CHARACTER_MAXIMUM_LENGTH"].ToString();
                         string specificSchema = Reader["SPECIFIC_SCHEMA"].ToString();
                         // Only the first row for each parameter name is kept, so a name found in
-                        // several schemas is added once.
-                        if (!arguments.ContainsKey(arg))
+                        // several schemas is added once. A function's return value is a row with
+                        // no name, and is no argument.
+                        if (arg != "" && !arguments.ContainsKey(arg))
                             arguments.Add(arg, dataType + "," + maxLen + "," + specificSchema);
 
                     }
                 }
                 if (arguments.Count > 0)
                 {
-                    string dbTestFileLocation = @"Browser?Data|IE,TestDB_"+objName+",TestDB_"+objName+".txt,some description,about:blank," + @txtTestResultsLocation.Text + @"\"+objName+","+txtTestRepoLocation.Text+","+connectionString+"; Integrated Security=True,about:blank,1,,>\n";
+                    string dbTestFileLocation = @"Browser?Data|IE,TestDB_"+objName+",TestDB_"+objName+".txt,some description,about:blank," + @txtTestResultsLocation.Text + @"\"+objName+","+txtTestRepoLocation.Text+","+connectionString+",about:blank,1,,>\n";
                     string schemaName = "" ;
                     string parameters = "~";
                     string variables = "~";
@@ -228,7 +229,7 @@ namespace WebAuto
 
                         // Character and date parameters are quoted in the EXEC text and numeric
                         // ones are inserted bare, e.g. @Name='#Name', @Id=#Id.
-                        if (dataType.ToLower() == "varchar" || dataType.ToLower() == "nvarchar" || dataType.ToLower() == "char" || dataType.ToLower() == "text" || dataType.ToLower() == "datetime" || dataType.ToLower() == "smalldatetime")
+                        if (dataType.ToLower() == "varchar" || dataType.ToLower() == "nvarchar" || dataType.ToLower() == "char" || dataType.ToLower() == "nchar" || dataType.ToLower() == "text" || dataType.ToLower() == "ntext" || dataType.ToLower() == "datetime" || dataType.ToLower() == "datetime2" || dataType.ToLower() == "smalldatetime" || dataType.ToLower() == "date")
                         {
                             parameters = parameters + argumentName + "='#" + argumentName.Replace("@", "") + "', ";
                         }
@@ -256,25 +257,35 @@ namespace WebAuto
                             case "varchar":
                             case "nvarchar":
                             case "char":
+                            case "nchar":
                             case "text":
+                            case "ntext":
                                 parameterValue = _randomString(maxL);
                                 break;
                             case "int":
+                            case "smallint":
                             case "float":
+                            case "real":
+                            case "decimal":
+                            case "numeric":
+                            case "money":
                             case "bigint":
                                 // With maxL 10 this yields 0 to 9, because the upper bound of
                                 // Random.Next is exclusive.
                                 parameterValue = _randomNumber(maxL);
                                 break;
                             case "tinyint":
+                            case "bit":
                                 // Yields 0 or 1.
                                 parameterValue = _randomNumber(2);
                                 break;
                             case "datetime":
+                            case "datetime2":
                                 // Month names follow the current culture.
                                 parameterValue = System.DateTime.Now.ToString("dd MMM yyyy HH:mm:ss");
                                 break;
                             case "smalldatetime":
+                            case "date":
                                 parameterValue = System.DateTime.Now.ToString("dd MMM yyyy");
                                 break;
                         }
@@ -375,22 +386,27 @@ namespace WebAuto
             if (lastCheck != -1) checkedListBox1.SetItemChecked(lastCheck, true);
         }
 
+        /// <summary>
+        /// One generator for every value, so values made in quick succession differ.
+        /// </summary>
+        private static readonly Random _random = new Random();
+
         private string _randomString(int maxLength)
         {
             string chars = "abcdefghijklmnopqrstuvwxyz0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ";
             string res = "";
-            Random rnd = new Random();
-            for (int i = 0; i <= maxLength; i++)
+            Random rnd = _random;
+            for (int i = 0; i < maxLength; i++)
             {
 
-                int rndNum = rnd.Next(0, chars.Length - 1);
+                int rndNum = rnd.Next(0, chars.Length);
                 res += chars.Substring(rndNum, 1);
             }
             return res;
         }
         private string _randomNumber(int max)
         {
-            Random rnd = new Random();
+            Random rnd = _random;
             return rnd.Next(0, max).ToString();
         }
 

@@ -202,6 +202,8 @@ namespace WebAuto
                 var result = MessageBox.Show("Are you sure you want to run more than one test?", "Confirm multiple test run", MessageBoxButton.YesNo);
                 if (result == MessageBoxResult.No)
                 {
+                    // Nothing is queued for a run the user declined.
+                    ListOfTestsToRun.Clear();
                     return;
                 }
             }
@@ -218,9 +220,10 @@ namespace WebAuto
             else
             {
                 // Debug mode only opens the single checked test in the TestDebug window by its
-                // full path. It does not start the batch.
+                // full path. It does not start the batch, so nothing stays queued.
                 if (chkDebug.Checked)
                 {
+                    ListOfTestsToRun.Clear();
 
                     if (testCount > 1)
                     {
@@ -280,11 +283,11 @@ namespace WebAuto
             }
         }
         /// <summary>
-        /// Names are matched case-insensitively, and only the first matching row is updated and
-        /// saved. A framework error takes precedence over a failure. Violet and Red are the same
-        /// colours used for the Error and Failed chart series.
+        /// Names are matched case-insensitively, and only the first matching row is updated and,
+        /// unless saveRun is false, saved. A framework error takes precedence over a failure.
+        /// Violet and Red are the same colours used for the Error and Failed chart series.
         /// </summary>
-        private void _updateRowStatus(string testName, bool isFailed, bool isFrameworkErr, string errorMessage, string resultFolderLocation, string browser)
+        private void _updateRowStatus(string testName, bool isFailed, bool isFrameworkErr, string errorMessage, string resultFolderLocation, string browser, bool saveRun = true)
         {
             string testResult = "";
              var msg = errorMessage;
@@ -344,7 +347,10 @@ namespace WebAuto
                         resultFolderLocation = resultFolderLocation + "_Failed";
                     }
 
-                    _data.SaveTestRun(testName, CurrentTestRunning, CurrentTestLocationRunning, dateRun, testResult, msg, resultFolderLocation,browser);
+                    if (saveRun)
+                    {
+                        _data.SaveTestRun(testName, CurrentTestRunning, CurrentTestLocationRunning, dateRun, testResult, msg, resultFolderLocation,browser);
+                    }
                     break;
                     
                 }
@@ -400,7 +406,8 @@ namespace WebAuto
             else
             {
                 // An empty dictionary means the whole batch has finished. The grid is refreshed
-                // from every collected result and one e-mail is sent. Then the shared state is
+                // from every collected result (each run was saved when it completed) and one
+                // e-mail is sent. Then the shared state is
                 // reset so the next batch starts with an empty result list and TestId 0.
                 _updateGridRowStatus(TestResultsList); //Pass the tests results so that grid can be updated
 
@@ -514,7 +521,7 @@ namespace WebAuto
                 }
             
 
-                _updateRowStatus(testName, isTestFailed, isFrameworkError, frameworkErrMsg, resultfolderLocation,testBrowser);
+                _updateRowStatus(testName, isTestFailed, isFrameworkError, frameworkErrMsg, resultfolderLocation,testBrowser, false);
 
              
             }
@@ -533,6 +540,12 @@ namespace WebAuto
         }
         private void onTestRunComplete(Dictionary<TestData, Dictionary<int, List<TestLineResult>>> TestResults, Thread thread)
         {
+            // The grid, chart and status are changed on the window's thread.
+            if (InvokeRequired)
+            {
+                Invoke(new Action(() => onTestRunComplete(TestResults, thread)));
+                return;
+            }
             Control.CheckForIllegalCrossThreadCalls = false;
             lblTestStatus.Text = DateTime.Now.ToString() + "..Tests Completed.";
 
@@ -942,7 +955,7 @@ namespace WebAuto
                            readText = "DefaultTestFolder|" + txtFolderName.Text + ";";
 
                        }
-                       writeText += readText;
+                       writeText += readText + Environment.NewLine;
                    }
                }
 
@@ -1002,7 +1015,8 @@ namespace WebAuto
             {
 
                 var cells = dataGridView1.SelectedCells;
-                var  cellVal = cells[0].Value;
+                // The test file name is in column 0 of the selected cell's row.
+                var  cellVal = dataGridView1.Rows[cells[0].RowIndex].Cells[0].Value;
                 var testFile = txtFolderName.Text + @"\" + cellVal;
                 var obj = TestFileReader.GetTestData(testFile);
                 obj.TestFileName = testFile;
@@ -1324,7 +1338,8 @@ namespace WebAuto
                 tw.WriteLine("      Console.ReadLine();");
                 tw.WriteLine("      Console.WriteLine(\"Running test...please wait...\");");
                 tw.WriteLine("      Console.WriteLine(\"\");");
-                tw.WriteLine(@"      string webAutoDllPath =@""C:\Code\Dev\WebAutomation\WebAutomation\WebAutomation\bin\Debug\WebAutomation.dll"";");
+                // The library is loaded from beside the exe, where it was copied above.
+                tw.WriteLine(@"      string webAutoDllPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ""WebAutomation.dll"");");
                 tw.WriteLine("      Assembly assembly = Assembly.LoadFrom(webAutoDllPath);");
                 tw.WriteLine("      object obj = null;");
                 tw.WriteLine("      var types = assembly.GetTypes();");
@@ -1387,9 +1402,8 @@ namespace WebAuto
            cp.GenerateInMemory = false;
            cp.TreatWarningsAsErrors = false;
            System.CodeDom.Compiler.CompilerResults cr = cpd.CompileAssemblyFromFile(cp, sourceName);
-           // CompilerResults.Errors also holds warnings. Any warning therefore counts here and
-           // makes the method return false, even though TreatWarningsAsErrors is off.
-           if (cr.Errors.Count > 0)
+           // CompilerResults.Errors also holds warnings, so only HasErrors tells a failed build.
+           if (cr.Errors.HasErrors)
            {
                MessageBox.Show(String.Format("Errors building {0} into {1}", sourceName, cr.PathToAssembly));
                foreach (var error in cr.Errors)
@@ -1403,7 +1417,7 @@ namespace WebAuto
                MessageBox.Show(String.Format("Source {0} built into {1} successfully.", sourceName, cr.PathToAssembly));
             }
 
-            if (cr.Errors.Count > 0)
+            if (cr.Errors.HasErrors)
            {
                returnvalue = false;
            }

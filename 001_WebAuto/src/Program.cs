@@ -78,6 +78,8 @@ namespace WebAuto
                 Console.WriteLine("--------------------------------------------------------------------------------");
                 string strTestPassedFailed = String.Format("{0} : Test PASSED", kvp.Key.TestName);
                 testResultType = "Success";
+                // Each test's e-mail carries only its own error.
+                errorMessage = "";
                 Console.ForegroundColor = ConsoleColor.Green;
                 if (isFailed)
                 {

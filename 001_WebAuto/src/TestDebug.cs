@@ -29,8 +29,8 @@ namespace WebAuto
         public TestDebug()
         {
             // CheckForIllegalCrossThreadCalls is static, so turning it off lifts the cross-thread
-            // check for every control in the process. The debug callbacks rely on this to set
-            // colours and button states from the thread that runs the test.
+            // check for every control in the process. The debug callbacks come from the thread
+            // that runs the test and hand their work to this window's thread.
             Control.CheckForIllegalCrossThreadCalls = false;
             InitializeComponent();
 
@@ -42,6 +42,13 @@ namespace WebAuto
         /// </summary>
         public void onTestRunCompleteDebug(Dictionary<TestData, Dictionary<int, List<TestLineResult>>> TestResults, Thread thread)
         {
+            // Shown on the window's thread; the test thread does not wait for it, so a Stop that
+            // waits for the test thread can end.
+            if (InvokeRequired)
+            {
+                BeginInvoke(new Action(() => onTestRunCompleteDebug(TestResults, thread)));
+                return;
+            }
             // The results from this run replace the stored ones before they are evaluated.
             TestResultsOfTest = TestResults;
             StreamReader sr = new StreamReader(_codeFile);
@@ -166,6 +173,13 @@ namespace WebAuto
         }
         public void onTestCommandEndDebug(string[] param, int iLineCount, Thread thread, WebBrowserObject browserObject)
         {
+            // Run on the window's thread; the test thread waits, so a breakpoint's pause is set
+            // before it runs on.
+            if (InvokeRequired)
+            {
+                Invoke(new Action(() => onTestCommandEndDebug(param, iLineCount, thread, browserObject)));
+                return;
+            }
             Control.CheckForIllegalCrossThreadCalls = false;
             _thread = thread;
             _browserObject = browserObject;
@@ -494,6 +508,11 @@ namespace WebAuto
         }
 
 
+        /// <summary>
+        /// One font for every highlighted line, rather than a new one on each cursor move.
+        /// </summary>
+        static readonly Font _boldFont = new Font("Tahoma", 8, FontStyle.Bold);
+
         private void rtb_CursorPositionChanged(object sender, EventArgs e)
         {
             int xLineNumber = richerTextBox1.CurrentLine - 1;
@@ -512,8 +531,7 @@ namespace WebAuto
                 int correctLineNumber = richerTextBox1.GetLineFromCharIndex(firstCharIndexInLine);
                 var sss = richerTextBox1.Lines[xLineNumber];
                 richerTextBox1.Select(firstCharIndexInLine, sss.Length);
-                Font boldFont = new Font("Tahoma", 8, FontStyle.Bold);
-                richerTextBox1.SelectionFont = boldFont;
+                richerTextBox1.SelectionFont = _boldFont;
                 richerTextBox1.SelectionColor = System.Drawing.Color.Red;
             }
 

@@ -294,8 +294,9 @@ namespace WebAutomation
 
 
         /// <summary>
-        /// When the page has frames, only frame HTML is returned, not the top document; access
-        /// errors give an empty string, so "pagecontains" fails and "pagenotcontains" passes.
+        /// When the page has frames, the top document is returned followed by each frame's HTML.
+        /// An access error is thrown, so the step is a framework error rather than a check of an
+        /// empty page.
         /// </summary>
         public virtual string GetPageHTML()
         {
@@ -315,22 +316,22 @@ namespace WebAutomation
                 }
 
             }
-            catch (System.UnauthorizedAccessException)
+            catch (System.UnauthorizedAccessException ex)
             {
-
+                throw new Exception("The page HTML could not be read." + ex.Message, ex);
             }
 
             return pageHTML;
         }
 
         /// <summary>
-        /// Each pass overwrites the previous result, so only the HTML of the last frame is
-        /// returned. Each frame is waited on for up to 5000 ms.
+        /// The top document's HTML followed by every frame's, in frame order. Each frame is waited
+        /// on for up to 5 seconds.
         /// </summary>
         private string _getPageIframeHTML(WebBrowserObject browserObject)
         {
 
-            string pageHTML = "";
+            string pageHTML = browserObject.Html();
 
 
             if (browserObject.Frames().Count > 0)
@@ -338,9 +339,9 @@ namespace WebAutomation
 
                 for (var i = 0; i <= browserObject.Frames().Count - 1; i++)
                 {
-                    browserObject.WaitForCompleteIFrame(i, 5000);
+                    browserObject.WaitForCompleteIFrame(i, 5);
 
-                    pageHTML = browserObject.HtmlIFrame(i);
+                    pageHTML += browserObject.HtmlIFrame(i);
 
 
 

@@ -227,7 +227,7 @@ namespace WebAutomation
 
                     for (var i = 0; i <= browserObject.Frames().Count - 1; i++)
                     {
-                        browserObject.WaitForCompleteIFrame(i, 5000);
+                        browserObject.WaitForCompleteIFrame(i, 5);
 
                         myButton = browserObject.ButtonIFrame(i, WatiN.Core.Find.ByName(valueOrIdOrName));
 

@@ -48,9 +48,9 @@ namespace WebAutomation
             {
                 browserObject = this.BrowserObject;
             }
-            // This call passes the same arguments back into the same virtual method. Unless a
-            // subclass overrides it, it calls itself forever and ends in a stack overflow.
-            return ExecuteCommand(browserObject, parameter, url, testRepo, testResultLocation, dbConnString, ref dataFromDB, ref testLineResult, ref stopTest, testDataExceptionRules);
+            // The work itself is the subclass's: a command that does not override this runs
+            // nothing, and the step ends as a framework error.
+            throw new System.NotImplementedException(GetType().Name + " does not run a command.");
         }
     }
 }

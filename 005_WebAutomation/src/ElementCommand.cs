@@ -420,7 +420,7 @@ namespace WebAutomation
         }
 
         /// <summary>
-        /// Each frame is waited on for up to 5000 ms; returns the first frame hit or the last
+        /// Each frame is waited on for up to 5 seconds; returns the first frame hit or the last
         /// frame's miss.
         /// </summary>
         private WebAutomation.Browsers.WebBrowserObject.ElementProperties _getElementFromIFrame(WebBrowserObject browserObject, string idOrNameOrClassOrValue)
@@ -433,7 +433,7 @@ namespace WebAutomation
 
                     for (var i = 0; i <= browserObject.Frames().Count - 1; i++)
                     {
-                        browserObject.WaitForCompleteIFrame(i, 5000);
+                        browserObject.WaitForCompleteIFrame(i, 5);
 
                         theObject = browserObject.ElementIFrame(i, idOrNameOrClassOrValue);
 

@@ -219,8 +219,8 @@ namespace WebAutomation
                 {
                     for (int index = 0; index <= browserObject.Frames().Count - 1; index++)
                     {
-                        // Waits up to 5000 ms for each frame to load before reading its links.
-                        browserObject.WaitForCompleteIFrame(index, 5000);
+                        // Waits up to 5 seconds for each frame to load before reading its links.
+                        browserObject.WaitForCompleteIFrame(index, 5);
 
                         foreach (KeyValuePair<int, object> elm in browserObject.FrameLinks(index))
                         {
@@ -229,8 +229,6 @@ namespace WebAutomation
                             // matching link in the first frame wins.
                             if (id == valueOrIdOrName)
                             {
-                                // This break only leaves the link loop, so later frames are still
-                                // scanned and a later match overwrites this one.
                                 elem = elm.Value; exists = true; break;
                             }
 
@@ -253,7 +251,8 @@ namespace WebAutomation
                             }
                         }
 
-
+                        // A match in this frame ends the frame loop as well.
+                        if (exists) break;
 
                     }
                 }

@@ -75,11 +75,12 @@ namespace WebAutomation
             }
             else
             {
-                fieldValue = this.GetCorrectExecuteStatement(parameter[1],testDataExceptionRules);
 
           
                 try
                 {
+                    // Inside the try, so a step that cannot be read or run fails this line.
+                    fieldValue = this.GetCorrectExecuteStatement(parameter[1],testDataExceptionRules);
                     // MSScriptControl is a COM component, so it needs a 32-bit process and its COM
                     // registration.
                     MSScriptControl.ScriptControl sc = new MSScriptControl.ScriptControl();
@@ -147,9 +148,8 @@ namespace WebAutomation
                
                     if (item.StartsWith("("))
                     {
-                        // This checks the raw token, but the key that gets added has the brackets
-                        // removed; a repeated step makes Add throw.
-                        if (!d.ContainsKey(item))
+                        // Keys have the brackets removed, so a repeated step is added once.
+                        if (!d.ContainsKey(item.Split(')')[0].Replace("(", "")))
                         {
                             string key1 = item;
                             string[] keytp1 = key1.Split(')');
@@ -179,11 +179,12 @@ namespace WebAutomation
                 string cmdParas = commandsAndParams[1].Replace("'", "");
                 string[] parameters = cmdParas.Split('|');
 
-                // Nested steps share the outer TestLineResult, so their command and message
-                // overwrite the outer line's.
+                // Each nested step records into a result of its own, so the outer line keeps its
+                // command and message.
                 ICommand testCommand = TestCommands.GetTestCommand(cmdName, null);
                 bool stopTest = false;
-                bool passed = TestCommands.DoExecuteTestCommand(testCommand, _browserObject, parameters, _url, _testRepo, _testResultLocation, _dbConnString, ref _dataFromDB, ref _testLineResult, ref stopTest, testDataExceptionRules);
+                TestLineResult nestedLineResult = new TestLineResult();
+                bool passed = TestCommands.DoExecuteTestCommand(testCommand, _browserObject, parameters, _url, _testRepo, _testResultLocation, _dbConnString, ref _dataFromDB, ref nestedLineResult, ref stopTest, testDataExceptionRules);
 
                 newD.Add(row.Key, passed.ToString().ToLower());
 
@@ -194,10 +195,11 @@ namespace WebAutomation
 
             foreach (KeyValuePair<string, string> row in d)
             {
-                // Keys that start with a quote are given a quoted result.
+                // A quoted key, as in ('Valid?btn|id'), is replaced with its bare result, since a
+                // quote starts a VBScript comment.
                 if (row.Key.StartsWith("'"))
                 {
-                    fieldValue = fieldValue.Replace(row.Key, "'" + row.Value + "'");
+                    fieldValue = fieldValue.Replace(row.Key, row.Value);
                 }
                 else
                 {

@@ -25,7 +25,8 @@ namespace WebAutomation
 
 
             testLineResult.LineCommand = commandName;
-            testLineResult.LineParameter = parameter[1];
+            // A step with no parameters fails in the try below, as an unknown test type.
+            testLineResult.LineParameter = parameter.Length > 1 ? parameter[1] : "";
             testLineResult.LineSubCommand = commandName;
 
 

@@ -187,15 +187,15 @@ namespace WebAutomation
         {
             _thread = thread;
 #region 
-            // Matches words that start and end with a letter. Inside a word, a digit, hyphen or
-            // apostrophe is allowed only when a letter follows it. Underscores and other symbols
-            // split words.
+            // Matches words that start with a letter and end with a letter or trailing digits.
+            // Inside a word, a digit, hyphen or apostrophe is allowed only when a letter follows
+            // it. Underscores and other symbols split words.
             Regex regexSQLVariable = new Regex(@"( [^\W_\d]              # starting with a letter
                                                             # followed by a run of either...
                                       ( [^\W_\d] |          #   more letters or
                                         [-'\d](?=[^\W_\d])  #   ', -, or digit followed by a letter
                                       )*
-                                      [^\W_\d]              # and finishing with a letter
+                                      [^\W_\d]\d*           # and finishing with a letter and any digits
                                     )",
                                       RegexOptions.IgnorePatternWhitespace);
             #endregion
@@ -251,9 +251,9 @@ namespace WebAutomation
                     {
                         string foundItem = varFoundMatch;
                         string varValue = TestCommands.GetVariable(foundItem);
-                        // Replace changes every occurrence of the name in the parameter, including
-                        // ones outside the brackets.
-                        _commandParameters[1] = _commandParameters[1].Replace(foundItem, varValue);
+                        // Only the bracketed reference is replaced, so the same word elsewhere in
+                        // the parameter stays.
+                        _commandParameters[1] = _commandParameters[1].Replace("Variable[" + foundItem + "]", varValue);
                     }
                     _commandParameters[1] = _commandParameters[1].Replace("Variable[", "").Replace("]", ""); 
                 }
@@ -370,10 +370,11 @@ namespace WebAutomation
             foreach (DataTable dt in dataFromDB.Tables)
             {
                 string varName = i + "_" + dataKey;
-                // An existing key is never overwritten, so a second query in the same test under
-                // the same DataSet name keeps the first result's tables.
+                // A later query under the same DataSet name replaces the earlier result's tables.
                 if (!TestCommands._dataVariables.ContainsKey(varName))
                     TestCommands._dataVariables.Add(varName, dt);
+                else
+                    TestCommands._dataVariables[varName] = dt;
 
                 i++;
             }

@@ -337,9 +337,8 @@ namespace WebAutomation
                                     {
                                         Dictionary<int, string> d = new Dictionary<int, string>();
 
-                                        // A null cell value throws here, is caught below, and
-                                        // leaves the load partly done.
-                                        d.Add(col, c.Value.ToString());
+                                        // An empty cell reads as an empty string.
+                                        d.Add(col, Convert.ToString(c.Value));
 
                                         ExcelDataList[row].Add(col, d);
 
@@ -407,9 +406,8 @@ namespace WebAutomation
                         //has a '?' in it.
                         commandAndParameters = item.Replace("\r\n", "").Split('?');
 
-                        // Joins the first two parameter parts again with '?'. Anything after a
-                        // third '?' is lost.
-                        commandAndParameters[1] = commandAndParameters[1] + "?" + commandAndParameters[2];
+                        // Joins every parameter part again with '?'.
+                        commandAndParameters[1] = string.Join("?", commandAndParameters.Skip(1));
                         commandAndParameters[2] = "";
 
                     }

@@ -68,8 +68,8 @@ namespace WebAutomation
                         }
                     case "type":
                         {
-                            // The format must be name:value; text after a second colon is dropped
-                            // by the split.
+                            // The format must be name:value; the value is everything after the
+                            // first colon, so it may hold colons itself.
                             if (!parameter[1].Contains(":"))
                             {
                                 testLineResult.IsFrameworkError = false;
@@ -81,7 +81,7 @@ namespace WebAutomation
 
                             string str = parameter[1];
                             string nameID = str.Split(':')[0];
-                            string valueToType = str.Split(':')[1];
+                            string valueToType = str.Split(new[] { ':' }, 2)[1];
 
                             string searchValueToType = valueToType;
 
@@ -92,7 +92,7 @@ namespace WebAutomation
                                 int col = System.Convert.ToInt32(valueToType.Replace("Excel[", "").Replace("]", ""));
                                 valueToType = TestFileReader.GetExcelColumnData(col);
                             }
-                            else if (valueToType.ToLower().StartsWith("random("))
+                            else if (valueToType.ToLower().StartsWith("random(") && !valueToType.ToLower().StartsWith("random()"))
                             {
                                 System.Random rd = new Random();
                                 // Numbers are cut to 7 digits, for example 12345670 becomes
@@ -102,10 +102,7 @@ namespace WebAutomation
 
                                 // "Random(pre+var)" stores "pre" plus the number under var, and
                                 // "Random(var)" stores just the number.
-                                string varName = searchValueToType.Replace("Random(", "").Replace(")", "");
-                                // Random() with nothing inside also starts with "random(", so it
-                                // takes this branch with an empty name and the following branch
-                                // never runs.
+                                string varName = searchValueToType.Substring("Random(".Length).Replace(")", "");
                                 bool varNameExists = (varName.Length > 0);
                                 if (varNameExists)
                                 {
@@ -133,7 +130,7 @@ namespace WebAutomation
                                 valueToType += rd.Next(5).ToString();
 
 
-                                valueToType = searchValueToType.Replace("Random()", valueToType);
+                                valueToType = System.Text.RegularExpressions.Regex.Replace(searchValueToType, @"Random\(\)", valueToType, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
 
                             }
 
@@ -234,7 +231,7 @@ namespace WebAutomation
                 {
                     for (int index = 0; index <= browserObject.Frames().Count - 1; index++)
                     {
-                        browserObject.WaitForCompleteIFrame(index, 5000);
+                        browserObject.WaitForCompleteIFrame(index, 5);
 
 
                         // Inside frames the class name is also tried, after name and id, and the

@@ -42,24 +42,22 @@ namespace WebAutomation
                     // the path whole; the mask is undone in the value.
                     parameter[1] = parameter[1].Replace(":\\", "~\\");
                     variableName = parameter[1].Split(':')[0];
-                    // Month detection is a substring test, so names like "Market" or "Decimal"
-                    // also take this route.
-                    if (this._isDateTimeVariable(parameter[1]))
+                    // Month detection is a substring test on the value; the name plays no part.
+                    if (this._isDateTimeVariable(parameter[1].Substring(variableName.Length)))
                     {
                         //Got a date/time string.  It has : in it which will cause problems
                         //Need to separate the variableName, : and variableValue
                         string someFoo = parameter[1];
 
-                        // This also removes any repeat of the name from the value. Every ':'
-                        // becomes '!', and the name/value separator is put back by replacing the
-                        // first ":!" pair.
-                        string part1 = someFoo.Replace(variableName, "").Replace(":", "!");
+                        // Only the leading name is taken off. Every ':' becomes '!', and the
+                        // name/value separator is put back by replacing the first ":!" pair; a
+                        // Data?Exec step turns the '!' back into ':'.
+                        string part1 = someFoo.Substring(variableName.Length).Replace(":", "!");
                         parameter[1] = variableName + ":" + part1.Replace(":!", ":");
                         parameter[1] = parameter[1].Replace(":!", ":"); 
                     }
-                    // Only the text up to the next ':' is kept, so a value with a further colon is
-                    // cut off.
-                    variableValue = parameter[1].Split(':')[1];
+                    // The value is everything after the first ':', further colons included.
+                    variableValue = parameter[1].Split(new[] { ':' }, 2)[1];
                     variableValue = variableValue.Replace("~\\", ":\\"); 
                     if (variableValue.Contains("Excel["))
                     {

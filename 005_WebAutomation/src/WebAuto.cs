@@ -398,6 +398,7 @@ namespace WebAutomation
                                 if (_testConfiguration.DefaultIterations > 0)
                                 {
                                     iterations = _testConfiguration.DefaultIterations;
+                                    _noOfIterations = iterations;
                                 }
                             }
 
@@ -451,10 +452,9 @@ namespace WebAutomation
                             }
                         }
 
-                        _browser = _getBrowserObject(browser, _webBrowserObject,_browserProcessId);
-
-                        // Each source is checked against the exception rules before any command
-                        // runs. A refusal is thrown and handled like any other framework error.
+                        // Each source is checked against the exception rules before the browser
+                        // opens and any command runs. A refusal is thrown and handled like any
+                        // other framework error.
                         if (!_testDataExceptionRules.IsDataConnectionAllowed(sqlConnection))
                         {
                             throw new Exception("The Data connection (" + sqlConnection + ") is not allowed.");
@@ -474,6 +474,8 @@ namespace WebAutomation
                         {
                             throw new Exception("The Excel file (" + excelFile + ") is not allowed.");
                         }
+
+                        _browser = _getBrowserObject(browser, _webBrowserObject,_browserProcessId);
 
                         if (!_isDebugMode)
                         {
@@ -543,6 +545,9 @@ namespace WebAutomation
                             }
                             count++;
                         }
+                        // A pass that ran all its lines saves its recording into its own folder
+                        // before the next pass starts another.
+                        _stopVideoRecording(testResultsLocation);
 
                         TestResults[testData].Add(zz, listOfTestLineResults);
                         globalError = "";
@@ -581,8 +586,9 @@ namespace WebAutomation
 
 
                         // After an exception the browser is sent to the end-or-fail URL when one
-                        // was set, and any recording is saved into this pass's folder.
-                        if (!String.IsNullOrEmpty(endOrFailURL))
+                        // was set and the exception rules allow it, and any recording is saved
+                        // into this pass's folder.
+                        if (!String.IsNullOrEmpty(endOrFailURL) && _testDataExceptionRules.IsEndOrFailURLAllowed(endOrFailURL))
                         {
                             TestCommands.GoToURLInBrowser(endOrFailURL);
 
@@ -602,7 +608,7 @@ namespace WebAutomation
                     }
                     if (!_isDebugMode)
                     {
-                        _createTestResultsFile(testName, testFileName, testDescription, testResultsLocation, TestResults, zz);
+                        _createTestResultsFile(testName, testFileName, testDescription, testResultsLocation, new Dictionary<TestData, Dictionary<int, List<TestLineResult>>> { { testData, new Dictionary<int, List<TestLineResult>> { { zz, listOfTestLineResults } } } }, zz);
                     }
                     // Command data and variables are static on TestCommands. They are reset after
                     // every pass so one pass's database rows and variables do not carry into the
@@ -740,9 +746,8 @@ namespace WebAutomation
         }
 
         /// <summary>
-        /// Lists every result gathered so far in this run, across all tests and passes, not only
-        /// pass countNumber. A failure recorded earlier in the run therefore also counts toward
-        /// this file's FAILED verdict.
+        /// Lists every result in testResults. The run hands it only the lines of pass
+        /// countNumber, so each pass's file and verdict are its own.
         /// </summary>
         private void _createTestResultsFile(string testName, string testFileName, string testDescription, string testResultsLocation, Dictionary<TestData, Dictionary<int, List<TestLineResult>>> testResults, int countNumber)
         {
@@ -783,8 +788,8 @@ namespace WebAutomation
                 try
                 {
                     // A failed pass has its folder renamed with a "_Failed" suffix, and the report
-                    // is written there. The delete after it only matters when the move left the
-                    // original folder in place.
+                    // is written there. The delete after it removes the original folder only when
+                    // it is empty, so a folder that could not be renamed keeps its results.
                     Directory.Move(testResultsLocation, testResultsLocation + "_Failed");
                 }
                 catch
@@ -794,7 +799,7 @@ namespace WebAutomation
                 folder = testResultsLocation + "_Failed";
                 try
                 {
-                    Directory.Delete(testResultsLocation,true);
+                    Directory.Delete(testResultsLocation,false);
                 }
                 catch
                 {
@@ -803,7 +808,9 @@ namespace WebAutomation
                 
             }
 
-            // The file name is the script file name plus the current ticks.
+            // The file name is the script file name plus the current ticks. The folder is made
+            // when the pass ended before creating it.
+            Directory.CreateDirectory(folder);
             string file = folder + @"\" + testFileName + "_" + DateTime.Now.Ticks + ".txt";
             StreamWriter sw = new StreamWriter(file);
             sw.WriteLine(fileContents);

@@ -264,17 +264,15 @@ namespace WebAutoUtils
                 messageBody += "<tr>";
                 messageBody += "<td class='tdRow'>" + testDataResult.TestBrowser + "</td>";
                 messageBody += "<td class='tdRow'>" + testDataResult.TestName + "</td>";
-                // The three checks cover every flag combination except IsFrameworkErr without
-                // IsFailed. That case writes no Status cell, and its Message cell moves under the
-                // Status header.
+                // The three checks cover every flag combination, so each row has a Status cell.
                 if (!testDataResult.IsFailed && !testDataResult.IsFrameworkErr)
                 {
                     messageBody += "<td class='tdRow'><span style='color:green'>Success</span></td>";
                 }
 
-                // A framework error is shown only when IsFailed is also set, and its message then
+                // A framework error is shown whether or not IsFailed is set, and its message then
                 // replaces the fail message.
-                if (testDataResult.IsFailed && testDataResult.IsFrameworkErr)
+                if (testDataResult.IsFrameworkErr)
                 {
                     messageBody += "<td class='tdRow'><span style='color:orange'>Error</span></td>";
                     lineMessage = testDataResult.FrameworkErrorMessage;
@@ -590,9 +588,9 @@ namespace WebAutoUtils
                         string noAllowedDataConn = ListOfExceptionRules.FirstOrDefault(i => i.RuleName == ExceptionRuleName.DatabaseConnectionString).NotAllowedValue;
                         if (noAllowedDataConn != null)
                         {
-                            // Connection strings often contain commas. A configured value with a
-                            // comma is therefore split into separate entries, and each fragment
-                            // must equal the whole passed string to block it.
+                            // A configured value with a comma is a list of entries, and an entry
+                            // may hold commas itself (a server with its port). The passed string
+                            // is blocked when it equals one fragment or a run of fragments.
                             if (noAllowedDataConn.Contains(","))
                             {
                                 List<String> noAllowedDataConnArray = noAllowedDataConn.Split(',').ToList();
@@ -608,6 +606,10 @@ namespace WebAutoUtils
                                         allowed = false;
                                         break;
                                     }
+                                }
+                                if (("," + noAllowedDataConn.Replace(" ", "").Replace("-", "").ToLower() + ",").Contains("," + testDataConnectionString.Trim().Replace(" ", "").Replace("-", "").ToLower() + ","))
+                                {
+                                    allowed = false;
                                 }
 
                             }
@@ -663,8 +665,8 @@ namespace WebAutoUtils
                 email.Body = bodyMessage;
                 System.Net.Mail.SmtpClient smtpClient = new System.Net.Mail.SmtpClient(smtpServer);
                 smtpClient.SendCompleted += new System.Net.Mail.SendCompletedEventHandler(_mailDeliveryComplete);
-                // Neither the message nor the client is disposed here. The message is passed as
-                // the user token and comes back in the completion arguments.
+                // The message is passed as the user token and comes back in the completion
+                // arguments, where it and the client are disposed.
                 smtpClient.SendAsync(email, email);
                 wasEmailSent = true;
             }
@@ -677,10 +679,12 @@ namespace WebAutoUtils
 
         /// <summary>
         /// Delivery results are received here, but an error and a cancellation both end with no
-        /// action.
+        /// action. The message and the client are disposed once the send has ended.
         /// </summary>
         private static void _mailDeliveryComplete(object sender, System.ComponentModel.AsyncCompletedEventArgs e)
         {
+            ((System.Net.Mail.MailMessage)e.UserState).Dispose();
+            ((System.Net.Mail.SmtpClient)sender).Dispose();
             if (e.Error != null)
             {
             }
@@ -709,7 +713,7 @@ namespace WebAutoUtils
                 email.Body = bodyMessage;
 
                 System.Net.Mail.SmtpClient smtpClient = new System.Net.Mail.SmtpClient(smtpServer);
-                smtpClient.Send(email);
+                using (email) using (smtpClient) smtpClient.Send(email);
             }
             catch (Exception err)
             {

@@ -36,6 +36,8 @@ namespace Selenium
         public void SelectFrame(string locator) { DoCommand("selectFrame", locator); }
 
         public void Click(string locator) { DoCommand("click", locator); }
+        public void MouseDown(string locator) { DoCommand("mouseDown", locator); }
+        public void MouseUp(string locator) { DoCommand("mouseUp", locator); }
         public void Type(string locator, string value) { DoCommand("type", locator, value); }
         public void Select(string selectLocator, string optionLocator) { DoCommand("select", selectLocator, optionLocator); }
         public void Check(string locator) { DoCommand("check", locator); }

@@ -226,8 +226,9 @@ namespace WatiN.Core
     }
 
     /// <summary>
-    /// The Internet Explorer stand-in. Its placeholder process's id is ProcessID and serves as its
-    /// window handle; killing that process or Close/Dispose closes the browser.
+    /// The Internet Explorer stand-in. Its placeholder process's id is ProcessID, and its window
+    /// handle is that process's main window handle as the system reports it (a placeholder has no
+    /// window, so here it is 0); killing that process or Close/Dispose closes the browser.
     /// </summary>
     public class IE : Browser, IDisposable
     {
@@ -242,7 +243,7 @@ namespace WatiN.Core
 
         public int ProcessID => _process.Id;
 
-        internal override string Hwnd => _process.HasExited ? null : _process.Id.ToString();
+        internal override string Hwnd => _process.HasExited ? null : Process.GetProcessById(_process.Id).MainWindowHandle.ToString();
 
         /// <summary>There is no window to show.</summary>
         public void ShowWindow(NativeMethods.WindowShowStyle showStyle) { }

@@ -24,10 +24,7 @@ namespace Tests.Support
         /// <summary>TestResults as handed to the run-complete callback.</summary>
         public Dictionary<WebAuto.TestData, Dictionary<int, List<TestLineResult>>> Results { get; private set; }
 
-        /// <summary>
-        /// The results folder exists beforehand, as a user's does: a run whose header fails before
-        /// the engine creates it would write its failed results file into a missing folder.
-        /// </summary>
+        /// <summary>The results folder exists beforehand, as a user's does.</summary>
         public ScriptRun()
         {
             Directory.CreateDirectory(ResultsFolder);
@@ -59,10 +56,10 @@ namespace Tests.Support
         }
 
         /// <summary>Runs a script file (or folder, comma list or script text) and waits for it.</summary>
-        public ScriptRun RunFile(string scriptPathOrText)
+        public ScriptRun RunFile(string scriptPathOrText, WebAuto.TestConfiguration configuration = null)
         {
             ScriptPath = scriptPathOrText;
-            Engine = new WebAuto(scriptPathOrText);
+            Engine = new WebAuto(scriptPathOrText, configuration);
             var thread = Engine.RunTest(null, (results, t) => Results = results, null, null, false, null,
                 WebAutoUtils.General.GetExceptionRules());
             if (!thread.Join(TimeSpan.FromMinutes(4)))

@@ -65,6 +65,7 @@ namespace WebAutomation.Browsers.Chrome
         /// </summary>
         public override ElementProperties GetLinkByText(string text, int index)
         {
+            _chrome.SwitchTo().DefaultContent();
             ElementProperties elementProperties = _getLinkByText(_chrome.FindElements(OpenQA.Selenium.By.TagName("a")), text, index);
             int frameCount = Frames().Count;
             for (int frameIndex = 0; frameIndex < frameCount && !elementProperties.Exists; frameIndex++)

@@ -58,14 +58,14 @@ namespace WebAutomation.Browsers.Chrome
         /// <summary>
         /// Reads only the value part of the constraint text. For "Attribute 'id' equals 'save'" it
         /// returns "save", and the attribute name is thrown away. A constraint whose text has no "
-        /// equals " makes the index [1] throw IndexOutOfRangeException.
+        /// equals " gives its whole text.
         /// </summary>
         private string _getFindValue(WatiN.Core.Constraints.Constraint find)
         {
             string findValue = "";
             string[] findArray = find.ToString().Replace("Attribute ", "").Replace(" equals ", "^").Split('^');
             string attribute = findArray[0].Replace("'", "");
-            string equals = findArray[1].Replace("'", "");
+            string equals = findArray[findArray.Length - 1].Replace("'", "");
             findValue = equals;
             return findValue;
         }
@@ -77,9 +77,13 @@ namespace WebAutomation.Browsers.Chrome
         private OpenQA.Selenium.IWebElement _getChromeWebElement(WatiN.Core.Constraints.Constraint find, string attributeValue = "", bool checkIframe = false, OpenQA.Selenium.IWebElement iframe = null,
             bool isFrameSwitched = false)
         {
-            // The frame is switched only when both checkIframe and a frame are given and the
-            // caller has not already switched. The switch stays in effect after return, so later
-            // lookups keep searching inside that frame.
+            // A lookup starts from the top document unless the caller has already switched into
+            // a frame. The frame is switched only when both checkIframe and a frame are given and
+            // the caller has not already switched; the switch stays in effect after return.
+            if (!isFrameSwitched)
+            {
+                _chrome.SwitchTo().DefaultContent();
+            }
             if (checkIframe)
             {
                 if (iframe != null)
@@ -265,6 +269,7 @@ namespace WebAutomation.Browsers.Chrome
             System.Collections.ObjectModel.ReadOnlyCollection<OpenQA.Selenium.IWebElement> iframeElements = null;
             try
             {
+                _chrome.SwitchTo().DefaultContent();
                 iframeElements = _chrome.FindElements(OpenQA.Selenium.By.XPath(@"//iframe"));
             }
             catch
@@ -287,21 +292,23 @@ namespace WebAutomation.Browsers.Chrome
 
         /// <summary>
         /// The index is checked only for range, which throws ArgumentOutOfRangeException when it is
-        /// too high. secondsToWait is passed as milliseconds, so 5 sleeps only 5 ms.
+        /// too high. The wait is a sleep of secondsToWait seconds.
         /// </summary>
         public override void WaitForCompleteIFrame(int iframeIndex, int secondsToWait)
         {
+            _chrome.SwitchTo().DefaultContent();
             OpenQA.Selenium.IWebElement iframe =
                          _chrome.FindElements(OpenQA.Selenium.By.XPath(@"//iframe"))[iframeIndex];
-            _waitForPageToLoad(secondsToWait);
+            _waitForPageToLoad(secondsToWait * 1000);
         }
 
         /// <summary>
-        /// Switches into the frame and leaves the driver there. Later top-level lookups search
-        /// inside the frame until something switches back, as Html() does.
+        /// Switches into the frame and leaves the driver there, so the element found can be used;
+        /// the next lookup starts again from the top document.
         /// </summary>
         public override ElementProperties ElementIFrame(int iframeIndex, string idOrNameOrClassOrValue)
         {
+            _chrome.SwitchTo().DefaultContent();
             OpenQA.Selenium.IWebElement iframe =
                          _chrome.FindElements(OpenQA.Selenium.By.XPath(@"//iframe"))[iframeIndex];
             _chrome.SwitchTo().Frame(iframe);
@@ -348,12 +355,12 @@ namespace WebAutomation.Browsers.Chrome
         }
 
         /// <summary>
-        /// Frame indexes are counted in the current context. After an earlier switch into a frame,
-        /// //iframe finds that frame's children, not the page's frames.
+        /// Frame indexes are counted in the top document, and the driver stays in the frame.
         /// </summary>
         public override string HtmlIFrame(int iframeIndex)
         {
             string html = "";
+            _chrome.SwitchTo().DefaultContent();
             OpenQA.Selenium.IWebElement iframe =
                          _chrome.FindElements(OpenQA.Selenium.By.XPath(@"//iframe"))[iframeIndex];
             html = _chrome.SwitchTo().Frame(iframe).PageSource;
@@ -375,6 +382,7 @@ namespace WebAutomation.Browsers.Chrome
         public override Dictionary<int, object> FrameLinks(int iframeIndex)
         {
             Dictionary<int, object> links = new Dictionary<int, object>();
+            _chrome.SwitchTo().DefaultContent();
             OpenQA.Selenium.IWebElement iframe =
                          _chrome.FindElements(OpenQA.Selenium.By.XPath(@"//iframe"))[iframeIndex];
             _chrome.SwitchTo().Frame(iframe);
@@ -394,6 +402,7 @@ namespace WebAutomation.Browsers.Chrome
         public override string GetIFrameLinkAttributeValue(int iframeIndex, int linkIndex, string attributeName)
         {
             string value = "";
+            _chrome.SwitchTo().DefaultContent();
             OpenQA.Selenium.IWebElement iframe =
                          _chrome.FindElements(OpenQA.Selenium.By.XPath(@"//iframe"))[iframeIndex];
             _chrome.SwitchTo().Frame(iframe);
@@ -405,6 +414,7 @@ namespace WebAutomation.Browsers.Chrome
         public override string GetIFrameLinkClassName(int iframeIndex, int linkIndex)
         {
             string value = "";
+            _chrome.SwitchTo().DefaultContent();
             OpenQA.Selenium.IWebElement iframe =
                          _chrome.FindElements(OpenQA.Selenium.By.XPath(@"//iframe"))[iframeIndex];
             _chrome.SwitchTo().Frame(iframe);
@@ -446,16 +456,16 @@ namespace WebAutomation.Browsers.Chrome
         }
 
         /// <summary>
-        /// Frame switches are nested. Calling this twice without returning to the top document
-        /// looks for the frame inside the previous one.
+        /// The frame is found from the top document and the driver stays in it.
         /// </summary>
         public override ElementProperties TextFieldIFrame(int iframeIndex, WatiN.Core.Constraints.Constraint find)
         {
+            _chrome.SwitchTo().DefaultContent();
             OpenQA.Selenium.IWebElement iframe =
                          _chrome.FindElements(OpenQA.Selenium.By.XPath(@"//iframe"))[iframeIndex];
             _chrome.SwitchTo().Frame(iframe);
             ElementProperties elementProperties = new ElementProperties();
-            OpenQA.Selenium.IWebElement chromeElement = _getChromeWebElement(find);
+            OpenQA.Selenium.IWebElement chromeElement = _getChromeWebElement(find, "", true, iframe, true);
             if (chromeElement != null)
             {
                 elementProperties.Element = chromeElement;
@@ -466,11 +476,12 @@ namespace WebAutomation.Browsers.Chrome
 
         public override ElementProperties ButtonIFrame(int iframeIndex, WatiN.Core.Constraints.Constraint find)
         {
+            _chrome.SwitchTo().DefaultContent();
             OpenQA.Selenium.IWebElement iframe =
                          _chrome.FindElements(OpenQA.Selenium.By.XPath(@"//iframe"))[iframeIndex];
             _chrome.SwitchTo().Frame(iframe);
             ElementProperties elementProperties = new ElementProperties();
-            OpenQA.Selenium.IWebElement chromeElement = _getChromeWebElement(find);
+            OpenQA.Selenium.IWebElement chromeElement = _getChromeWebElement(find, "", true, iframe, true);
             if (chromeElement != null)
             {
                 elementProperties.Element = chromeElement;
@@ -508,6 +519,7 @@ namespace WebAutomation.Browsers.Chrome
         {
             Dictionary<int, ElementProperties> elements = new Dictionary<int, ElementProperties>();
             int index = 0;
+            _chrome.SwitchTo().DefaultContent();
             foreach (OpenQA.Selenium.IWebElement inputElement in _chrome.FindElements(OpenQA.Selenium.By.XPath("//input")))
             {
                 OpenQA.Selenium.IWebElement element = inputElement;
@@ -523,10 +535,9 @@ namespace WebAutomation.Browsers.Chrome
                 elementProperties.ElementAttributes.Add("ClassName", _getElementAttribute(element, "class"));
                 elementProperties.ElementAttributes.Add("Style", _getElementAttribute(element, "style"));
                 elementProperties.ElementAttributes.Add("Value", _getElementAttribute(element, "value"));
-                // Click and Change read attributes with those exact names, not the onclick and
-                // onchange handlers.
-                elementProperties.ElementAttributes.Add("Click", _getElementAttribute(element, "click"));
-                elementProperties.ElementAttributes.Add("Change", _getElementAttribute(element, "change"));
+                // Click and Change are the onclick and onchange handlers.
+                elementProperties.ElementAttributes.Add("Click", _getElementAttribute(element, "onclick"));
+                elementProperties.ElementAttributes.Add("Change", _getElementAttribute(element, "onchange"));
                 elementProperties.ElementAttributes.Add("Href", _getElementAttribute(element, "href"));
                 elements.Add(index, elementProperties);
                 index += 1;
@@ -547,8 +558,8 @@ namespace WebAutomation.Browsers.Chrome
                 elementProperties.ElementAttributes.Add("ClassName", _getElementAttribute(element, "class"));
                 elementProperties.ElementAttributes.Add("Style", _getElementAttribute(element, "style"));
                 elementProperties.ElementAttributes.Add("Value", _getElementAttribute(element, "value"));
-                elementProperties.ElementAttributes.Add("Click", _getElementAttribute(element, "click"));
-                elementProperties.ElementAttributes.Add("Change", _getElementAttribute(element, "change"));
+                elementProperties.ElementAttributes.Add("Click", _getElementAttribute(element, "onclick"));
+                elementProperties.ElementAttributes.Add("Change", _getElementAttribute(element, "onchange"));
                 elementProperties.ElementAttributes.Add("Href", _getElementAttribute(element, "href"));
                 elements.Add(index1, elementProperties);
                 index1 += 1;
@@ -569,8 +580,8 @@ namespace WebAutomation.Browsers.Chrome
                 elementProperties.ElementAttributes.Add("ClassName", _getElementAttribute(element, "class"));
                 elementProperties.ElementAttributes.Add("Style", _getElementAttribute(element, "style"));
                 elementProperties.ElementAttributes.Add("Value", _getElementAttribute(element, "value"));
-                elementProperties.ElementAttributes.Add("Click", _getElementAttribute(element, "click"));
-                elementProperties.ElementAttributes.Add("Change", _getElementAttribute(element, "change"));
+                elementProperties.ElementAttributes.Add("Click", _getElementAttribute(element, "onclick"));
+                elementProperties.ElementAttributes.Add("Change", _getElementAttribute(element, "onchange"));
                 elementProperties.ElementAttributes.Add("Href", _getElementAttribute(element, "href"));
                 elements.Add(index2, elementProperties);
                 index2 += 1;
@@ -579,20 +590,21 @@ namespace WebAutomation.Browsers.Chrome
         }
 
         /// <summary>
-        /// Reads the attribute of the iframe element itself, but still leaves the driver switched
-        /// into the frame afterwards.
+        /// Reads the attribute of the iframe element itself in the page, then leaves the driver
+        /// switched into the frame.
         /// </summary>
         public override string GetIFrameAttributeValue(int iframeIndex, string attributeName)
         {
             string value = "";
+            _chrome.SwitchTo().DefaultContent();
             OpenQA.Selenium.IWebElement iframe =
                          _chrome.FindElements(OpenQA.Selenium.By.XPath(@"//iframe"))[iframeIndex];
-            _chrome.SwitchTo().Frame(iframe);
             try
             {
                 value = iframe.GetAttribute(attributeName);
             }
             catch { }
+            _chrome.SwitchTo().Frame(iframe);
             return value;
         }
 

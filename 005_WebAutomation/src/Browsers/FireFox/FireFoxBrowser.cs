@@ -16,7 +16,7 @@ namespace WebAutomation.Browsers.FireFox {
     public class FireFoxBrowser : WebBrowserObject {
         /// <summary>
         /// Static, so every instance shares one Selenium session; the first GoTo creates it and
-        /// later instances reuse it.
+        /// later instances reuse it until Dispose ends it.
         /// </summary>
         protected static Selenium.DefaultSelenium _firefox = null;
         private string _javaDirectoryLocation = @"C:\Program Files (x86)\Java\jre6\bin";
@@ -51,13 +51,13 @@ namespace WebAutomation.Browsers.FireFox {
         /// <summary>
         /// Extracts the compared value from the constraint's text form, expected as "Attribute 'x'
         /// equals 'y'". For that text the '^' split gives ["'x'", "'y'"] and "y" is returned. Text
-        /// without " equals " leaves one element and arrFind[1] throws IndexOutOfRangeException.
+        /// without " equals " is returned whole.
         /// </summary>
         private string _getFindValue(Constraint find) {
             string returnValue = "";
             string[] arrFind = find.ToString().Replace("Attribute ", "").Replace(" equals ", "^").Split('^');
             string attributeToFind = arrFind[0].Replace("'", "");
-            string valueToFind = arrFind[1].Replace("'", "");
+            string valueToFind = arrFind[arrFind.Length - 1].Replace("'", "");
             returnValue = valueToFind;
             return returnValue;
         }
@@ -72,6 +72,10 @@ namespace WebAutomation.Browsers.FireFox {
             ElementProperties returnValue = new ElementProperties();
             string element = "";
             bool exists = _getElementXPath( find, ref element);
+            // A page may use a button tag rather than an input.
+            if (!exists) {
+                exists = _getTagXPath("button", _getFindValue(find), ref element);
+            }
             if (exists) {
                 returnValue.Element = element;
                 returnValue.Exists = true;
@@ -200,17 +204,17 @@ namespace WebAutomation.Browsers.FireFox {
         public override void ButtonClick(object buttonField) {
             _firefox.Click(buttonField.ToString());
             // Fixed seven-second wait in place of waiting for the resulting page; mouse down and
-            // up also perform a full click.
+            // up press and release the button.
             Thread.Sleep(7000);
         }
 
         public override void ButtonMouseDown(object buttonField) {
-            _firefox.Click(buttonField.ToString());
+            _firefox.MouseDown(buttonField.ToString());
             Thread.Sleep(7000);
         }
 
         public override void ButtonMouseUp(object buttonField) {
-            _firefox.Click(buttonField.ToString());
+            _firefox.MouseUp(buttonField.ToString());
             Thread.Sleep(7000);
         }
 
@@ -234,10 +238,11 @@ namespace WebAutomation.Browsers.FireFox {
 
         public override bool Dispose() {
             try {
-                // Throws if no session was ever started, since _firefox is then null, and false is
-                // returned. Afterwards every firefox and java process on the machine is killed,
-                // including unrelated ones.
-                _firefox.ShutDownSeleniumServer();
+                // Without a session there is no server to shut down, and the processes are still
+                // killed: every firefox and java process on the machine, including unrelated ones.
+                // The shared session is cleared, so the next GoTo starts a new one.
+                _firefox?.ShutDownSeleniumServer();
+                _firefox = null;
                 Process[] processes = Process.GetProcessesByName("firefox");
                 foreach (var process in processes) {
                     process.Kill();

@@ -17,13 +17,10 @@ namespace WebAutomation.Browsers.IE
         {
             if (processId > 0)
             {
-                // The process id is printed in decimal and then parsed back as hex, so 1234
-                // becomes 0x1234 (4660); the result is compared against window handles, not
-                // process ids.
-                nint hwnd = ParseIntPtr(processId.ToString());
-                // The predicate matches any window whose handle is not equal to hwnd, so the first
-                // IE window with a different handle is attached.
-                ie = Browser.AttachTo<WatiN.Core.IE>(Find.By("hwnd", handle => !handle.Equals(hwnd)));
+                // The IE window attached is the one whose handle is the main window of the process
+                // with that id.
+                nint hwnd = System.Diagnostics.Process.GetProcessById(processId).MainWindowHandle;
+                ie = Browser.AttachTo<WatiN.Core.IE>(Find.By("hwnd", handle => handle == hwnd.ToString()));
             }
             else
             {
@@ -586,8 +583,9 @@ namespace WebAutomation.Browsers.IE
                 elProps.ElementAttributes.Add("ClassName", el.ClassName);
                 elProps.ElementAttributes.Add("Style", el.Style.ToString());
                 elProps.ElementAttributes.Add("Value", _getElementAttribute(el, "value"));
-                elProps.ElementAttributes.Add("Click", _getElementAttribute(el, "click"));
-                elProps.ElementAttributes.Add("Change", _getElementAttribute(el, "change"));
+                // Click and Change are the onclick and onchange handlers.
+                elProps.ElementAttributes.Add("Click", _getElementAttribute(el, "onclick"));
+                elProps.ElementAttributes.Add("Change", _getElementAttribute(el, "onchange"));
                 elProps.ElementAttributes.Add("Href", _getElementAttribute(el, "href"));
                 elDict.Add(i, elProps);
                 i++;

@@ -49,8 +49,7 @@ namespace WebAutomation.Browsers.Safari
         /// <summary>
         /// Expects the constraint text in the form Attribute 'name' equals 'value' and returns only
         /// the value with quotes stripped. For example, Attribute 'id' equals 'btnGo' gives btnGo.
-        /// A constraint text without " equals " leaves a single piece, and reading the second piece
-        /// throws.
+        /// A constraint text without " equals " is returned whole.
         /// </summary>
         private string _getFindValue(Constraint find)
         {
@@ -59,7 +58,7 @@ namespace WebAutomation.Browsers.Safari
             // value short.
             string[] splitAttributeFromValue = find.ToString().Replace("Attribute ", "").Replace(" equals ", "^").Split('^');
             string attributeName = splitAttributeFromValue[0].Replace("'", "");
-            string attributeValueToFind = splitAttributeFromValue[1].Replace("'", "");
+            string attributeValueToFind = splitAttributeFromValue[splitAttributeFromValue.Length - 1].Replace("'", "");
             
             findValue = attributeValueToFind;
             return findValue;
@@ -72,8 +71,13 @@ namespace WebAutomation.Browsers.Safari
         /// </summary>
         private IWebElement _getChromeWebElement(Constraint find, string attributeValue = "", bool checkIframe = false, IWebElement iframe = null)
         {
-            // Switching into the frame happens before the lookup, so the search runs inside the
-            // frame; the driver stays switched there afterwards.
+            // A lookup outside a frame starts from the page. Switching into the frame happens
+            // before the lookup, so the search runs inside the frame; the driver stays switched
+            // there afterwards.
+            if (!checkIframe)
+            {
+                _safari.SwitchTo().DefaultContent();
+            }
             if (checkIframe)
             {
                 if ((iframe != null))
@@ -231,6 +235,7 @@ namespace WebAutomation.Browsers.Safari
             ReadOnlyCollection<IWebElement> iframeElements = null;
             try
             {
+                _safari.SwitchTo().DefaultContent();
                 iframeElements = _safari.FindElements(OpenQA.Selenium.By.XPath("//iframe"));
             }
             catch { }
@@ -250,28 +255,31 @@ namespace WebAutomation.Browsers.Safari
         }
 
         /// <summary>
-        /// The iframe is looked up but not used; the wait is only a sleep. secondsToWait is passed
-        /// on as milliseconds, so 5 waits 5 ms. An index past the last iframe throws.
+        /// The iframe is looked up but not used; the wait is only a sleep of secondsToWait
+        /// seconds. An index past the last iframe throws.
         /// </summary>
         public override void WaitForCompleteIFrame(int iframeIndex, int secondsToWait)
         {
+            _safari.SwitchTo().DefaultContent();
             var iframeElements = _safari.FindElements(OpenQA.Selenium.By.XPath("//iframe"));
             var iframeElement = iframeElements[iframeIndex];
-            this._waitForPageToLoad(secondsToWait);
+            this._waitForPageToLoad(secondsToWait * 1000);
         }
 
         /// <summary>
-        /// The driver is left inside the iframe on return, so later lookups search the frame until
-        /// something switches back to the page.
+        /// The driver is left inside the iframe on return, so the element found can be used; the
+        /// next lookup starts again from the page.
         /// </summary>
         public override ElementProperties ElementIFrame(int iframeIndex, string idOrNameOrClassOrValue)
         {
+            _safari.SwitchTo().DefaultContent();
             var iframeElements = _safari.FindElements(OpenQA.Selenium.By.XPath("//iframe"));
             var iframeElement = iframeElements[iframeIndex];
             
             _safari.SwitchTo().Frame(iframeElement);
             ElementProperties elementPro = new ElementProperties();
-            IWebElement webElement = _getChromeWebElement(null, idOrNameOrClassOrValue, true, iframeElement);
+            // The driver is already in the frame, so the helper is given no frame to switch to.
+            IWebElement webElement = _getChromeWebElement(null, idOrNameOrClassOrValue, true, null);
             if (webElement != null)
             {
                 elementPro.Element = webElement;
@@ -316,6 +324,7 @@ namespace WebAutomation.Browsers.Safari
         public override string HtmlIFrame(int iframeIndex)
         {
             string html = "";
+            _safari.SwitchTo().DefaultContent();
             var iframeElements = _safari.FindElements(OpenQA.Selenium.By.XPath("//iframe"));
             var iframeElement = iframeElements[iframeIndex];
             html = _safari.SwitchTo().Frame(iframeElement).PageSource;
@@ -335,13 +344,13 @@ namespace WebAutomation.Browsers.Safari
         }
 
         /// <summary>
-        /// Keys are 0-based positions of the anchors inside the frame. The driver stays in the
-        /// frame afterwards, so a second call looks for the iframe inside the first frame rather
-        /// than on the page.
+        /// Keys are 0-based positions of the anchors inside the frame. The frame is found from the
+        /// page and the driver stays in it afterwards.
         /// </summary>
         public override Dictionary<int, object> FrameLinks(int iframeIndex)
         {
             Dictionary<int, object> frameLinks = new Dictionary<int, object>();
+            _safari.SwitchTo().DefaultContent();
             var iframeElements = _safari.FindElements(OpenQA.Selenium.By.XPath("//iframe"));
             var iframeElement = iframeElements[iframeIndex];
             _safari.SwitchTo().Frame(iframeElement);
@@ -358,12 +367,13 @@ namespace WebAutomation.Browsers.Safari
         }
 
         /// <summary>
-        /// Each call switches into the frame from wherever the driver currently is. Both indexes
-        /// must be in range or the indexer throws.
+        /// Each call finds the frame from the page and switches into it. Both indexes must be in
+        /// range or the indexer throws.
         /// </summary>
         public override string GetIFrameLinkAttributeValue(int iframeIndex, int linkIndex, string attributeName)
         {
             string linkValue = "";
+            _safari.SwitchTo().DefaultContent();
             var iframeElements = _safari.FindElements(OpenQA.Selenium.By.XPath("//iframe"));
             var iframeElement = iframeElements[iframeIndex];
             _safari.SwitchTo().Frame(iframeElement);
@@ -378,6 +388,7 @@ namespace WebAutomation.Browsers.Safari
         public override string GetIFrameLinkClassName(int iframeIndex, int linkIndex)
         {
             string className = "";
+            _safari.SwitchTo().DefaultContent();
             var iframeElements = _safari.FindElements(OpenQA.Selenium.By.XPath("//iframe"));
             var iframeElement = iframeElements[iframeIndex];
             _safari.SwitchTo().Frame(iframeElement);
@@ -424,12 +435,13 @@ namespace WebAutomation.Browsers.Safari
 
         public override ElementProperties TextFieldIFrame(int iframeIndex, Constraint find)
         {
+            _safari.SwitchTo().DefaultContent();
             var iframeElements = _safari.FindElements(OpenQA.Selenium.By.XPath("//iframe"));
             var iframeElement = iframeElements[iframeIndex];
             _safari.SwitchTo().Frame(iframeElement);
 
             ElementProperties elementPro = new ElementProperties();
-            IWebElement webElement = _getChromeWebElement(find);
+            IWebElement webElement = _getChromeWebElement(find, "", true);
             if (webElement != null)
             {
                 elementPro.Element = webElement;
@@ -440,12 +452,13 @@ namespace WebAutomation.Browsers.Safari
 
         public override ElementProperties ButtonIFrame(int iframeIndex, Constraint find)
         {
+            _safari.SwitchTo().DefaultContent();
             var iframeElements = _safari.FindElements(OpenQA.Selenium.By.XPath("//iframe"));
             var iframeElement = iframeElements[iframeIndex];
             _safari.SwitchTo().Frame(iframeElement);
 
             ElementProperties elementPro = new ElementProperties();
-            IWebElement webElement = _getChromeWebElement(find);
+            IWebElement webElement = _getChromeWebElement(find, "", true);
             if (webElement != null)
             {
                 elementPro.Element = webElement;
@@ -486,6 +499,7 @@ namespace WebAutomation.Browsers.Safari
         {
             Dictionary<int, ElementProperties> elements = new Dictionary<int, ElementProperties>();
             int addCounter = 0;
+            _safari.SwitchTo().DefaultContent();
             foreach (IWebElement webElement in _safari.FindElements(By.XPath("//input")))
             {
                 IWebElement element = (IWebElement)webElement;
@@ -501,8 +515,8 @@ namespace WebAutomation.Browsers.Safari
                 elementPro.ElementAttributes.Add("ClassName", _getElementAttribute(element, "class"));
                 elementPro.ElementAttributes.Add("Style", _getElementAttribute(element, "style"));
                 elementPro.ElementAttributes.Add("Value", _getElementAttribute(element, "value"));
-                elementPro.ElementAttributes.Add("Click", _getElementAttribute(element, "click"));
-                elementPro.ElementAttributes.Add("Change", _getElementAttribute(element, "change"));
+                elementPro.ElementAttributes.Add("Click", _getElementAttribute(element, "onclick"));
+                elementPro.ElementAttributes.Add("Change", _getElementAttribute(element, "onchange"));
                 elementPro.ElementAttributes.Add("Href", _getElementAttribute(element, "href"));
                 elements.Add(addCounter, elementPro);
                 addCounter += 1;
@@ -523,8 +537,8 @@ namespace WebAutomation.Browsers.Safari
                 elementPro.ElementAttributes.Add("ClassName", _getElementAttribute(element, "class"));
                 elementPro.ElementAttributes.Add("Style", _getElementAttribute(element, "style"));
                 elementPro.ElementAttributes.Add("Value", _getElementAttribute(element, "value"));
-                elementPro.ElementAttributes.Add("Click", _getElementAttribute(element, "click"));
-                elementPro.ElementAttributes.Add("Change", _getElementAttribute(element, "change"));
+                elementPro.ElementAttributes.Add("Click", _getElementAttribute(element, "onclick"));
+                elementPro.ElementAttributes.Add("Change", _getElementAttribute(element, "onchange"));
                 elementPro.ElementAttributes.Add("Href", _getElementAttribute(element, "href"));
                 elements.Add(anchorAddCounter, elementPro);
                 anchorAddCounter += 1;
@@ -545,8 +559,8 @@ namespace WebAutomation.Browsers.Safari
                 elementPro.ElementAttributes.Add("ClassName", _getElementAttribute(element, "class"));
                 elementPro.ElementAttributes.Add("Style", _getElementAttribute(element, "style"));
                 elementPro.ElementAttributes.Add("Value", _getElementAttribute(element, "value"));
-                elementPro.ElementAttributes.Add("Click", _getElementAttribute(element, "click"));
-                elementPro.ElementAttributes.Add("Change", _getElementAttribute(element, "change"));
+                elementPro.ElementAttributes.Add("Click", _getElementAttribute(element, "onclick"));
+                elementPro.ElementAttributes.Add("Change", _getElementAttribute(element, "onchange"));
                 elementPro.ElementAttributes.Add("Href", _getElementAttribute(element, "href"));
                 elements.Add(divAddCounter, elementPro);
                 divAddCounter += 1;
@@ -558,14 +572,15 @@ namespace WebAutomation.Browsers.Safari
         public override string GetIFrameAttributeValue(int iframeIndex, string attributeName)
         {
             string val = "";
+            _safari.SwitchTo().DefaultContent();
             var iframeElements = _safari.FindElements(OpenQA.Selenium.By.XPath("//iframe"));
             var iframeElement = iframeElements[iframeIndex];
-            _safari.SwitchTo().Frame(iframeElement);
             try
             {
                 val = iframeElement.GetAttribute(attributeName);
             }
             catch { }
+            _safari.SwitchTo().Frame(iframeElement);
             return val;
         }
 
@@ -669,6 +684,7 @@ namespace WebAutomation.Browsers.Safari
         /// </summary>
         public override ElementProperties GetLinkByText(string text, int index)
         {
+            _safari.SwitchTo().DefaultContent();
             ElementProperties elementPro = _getLinkByText(_safari.FindElements(By.TagName("a")), text, index);
             int frameCount = Frames().Count;
             for (int frameIndex = 0; frameIndex < frameCount && !elementPro.Exists; frameIndex++)
