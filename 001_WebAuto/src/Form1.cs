@@ -407,8 +407,8 @@ namespace WebAuto
             {
                 // An empty dictionary means the whole batch has finished. The grid is refreshed
                 // from every collected result (each run was saved when it completed) and one
-                // e-mail is sent. Then the shared state is
-                // reset so the next batch starts with an empty result list and TestId 0.
+                // e-mail is sent. Then the shared state is reset so the next batch starts with an
+                // empty result list and TestId 0.
                 _updateGridRowStatus(TestResultsList); //Pass the tests results so that grid can be updated
 
                 _sendEmailOfResults();
