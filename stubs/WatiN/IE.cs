@@ -243,7 +243,7 @@ namespace WatiN.Core
 
         public int ProcessID => _process.Id;
 
-        internal override string Hwnd => _process.HasExited ? null : Process.GetProcessById(_process.Id).MainWindowHandle.ToString();
+        internal override string Hwnd => _process.HasExited ? null : _process.MainWindowHandle.ToString();
 
         /// <summary>There is no window to show.</summary>
         public void ShowWindow(NativeMethods.WindowShowStyle showStyle) { }

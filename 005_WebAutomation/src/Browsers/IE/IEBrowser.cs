@@ -33,15 +33,6 @@ namespace WebAutomation.Browsers.IE
             return ie;
         }
 
-        static nint ParseIntPtr(string s)
-        {
-            s = s.Replace("0x", "");
-            // int.Parse with AllowHexSpecifier accepts only hex digits, so the "0x" prefix must be
-            // removed first; values above 0x7FFFFFFF wrap to negative before the cast to nint.
-            nint p = (nint)int.Parse(s, System.Globalization.NumberStyles.AllowHexSpecifier);
-            return p;
-        }
-
         public override int ProcessID
         {
             get
