@@ -7,18 +7,18 @@
 # listening there, and Xvfb on :99 when there is no DISPLAY; stops what it started at the end.
 set -uo pipefail
 ROOT="$(cd "$(dirname "$0")" && pwd)"
-EXE="$ROOT/001_WebAuto/bin/Debug/net48/WebAuto.exe"
+EXE="$ROOT/WebAuto/bin/Debug/net48/WebAuto.exe"
 SQLSERVER="$ROOT/stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll"
 DATA="${WEBAUTO_DATA:-$HOME/.local/share/WebAuto}"
 PIDS=""
 trap 'for p in $PIDS; do kill "$p" 2>/dev/null; done' EXIT
 
-[ -f "$EXE" ] || dotnet build "$ROOT/001_WebAuto/WebAuto.csproj" -nologo -v q || exit 1
+[ -f "$EXE" ] || dotnet build "$ROOT/WebAuto/WebAuto.csproj" -nologo -v q || exit 1
 [ -f "$SQLSERVER" ] || dotnet build "$ROOT/stubs/SqlServer/SqlServer.csproj" -nologo -v q || exit 1
 
 if ! (echo >/dev/tcp/127.0.0.1/1433) 2>/dev/null; then
   mkdir -p "$DATA"
-  dotnet "$SQLSERVER" --port 1433 --data "$DATA/sqldata" --init "$ROOT/002_WebAutoDataModel/IntTester.sql" >"$DATA/sqlserver.log" 2>&1 &
+  dotnet "$SQLSERVER" --port 1433 --data "$DATA/sqldata" --init "$ROOT/WebAuto.DataModel/IntTester.sql" >"$DATA/sqlserver.log" 2>&1 &
   PIDS="$PIDS $!"
   for i in $(seq 1 50); do (echo >/dev/tcp/127.0.0.1/1433) 2>/dev/null && break; sleep 0.2; done
 fi

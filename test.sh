@@ -28,7 +28,7 @@ PIDS="$PIDS $!"
 SQLSERVER="$ROOT/stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll"
 if [ -f "$SQLSERVER" ]; then
   INIT=""
-  [ -f "$ROOT/002_WebAutoDataModel/IntTester.sql" ] && INIT="--init $ROOT/002_WebAutoDataModel/IntTester.sql"
+  [ -f "$ROOT/WebAuto.DataModel/IntTester.sql" ] && INIT="--init $ROOT/WebAuto.DataModel/IntTester.sql"
   dotnet "$SQLSERVER" --port 1433 --data "$WORK/sqldata" $INIT >"$WORK/sqlserver.log" 2>&1 &
   PIDS="$PIDS $!"
   for i in $(seq 1 50); do (echo >/dev/tcp/127.0.0.1/1433) 2>/dev/null && break; sleep 0.2; done

@@ -6,7 +6,7 @@ using Xunit;
 namespace Tests
 {
     // Through Data and IntTesterEntities to the SQL Server stand-in that test.sh starts with
-    // 002_WebAutoDataModel/IntTester.sql (connection string in tests/App.config).
+    // WebAuto.DataModel/IntTester.sql (connection string in tests/App.config).
     public class DataModelTests
     {
         [Fact]

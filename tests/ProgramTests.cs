@@ -18,13 +18,13 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The program (001_WebAuto): the console run as a real WebAuto.exe process, the main window
+    /// The program (WebAuto): the console run as a real WebAuto.exe process, the main window
     /// and the windows it opens driven through their own handlers, against the SQL Server stand-in.
     /// </summary>
     public class ProgramTests
     {
         static readonly string Root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
-        static readonly string Exe = Path.Combine(Root, "001_WebAuto/bin/Debug/net48/WebAuto.exe");
+        static readonly string Exe = Path.Combine(Root, "WebAuto/bin/Debug/net48/WebAuto.exe");
 
         static string NewId() => Guid.NewGuid().ToString("N").Substring(0, 8);
 
@@ -102,7 +102,7 @@ namespace Tests
             using (var run = new ScriptRun())
             {
                 string test = run.Write("ie.txt", run.Header("IE", pages.Url, "Driven" + NewId()), "Assert?PageContains|Hello", "EndTest?End|true");
-                ConsoleRun(test, Path.Combine(Root, "004_TestWebAutomation/bin/Debug/net48/TestWebAutomation.exe"));
+                ConsoleRun(test, Path.Combine(Root, "TestWebAutomation/bin/Debug/net48/TestWebAutomation.exe"));
 
                 Assert.Contains("Test PASSED", File.ReadAllText(Directory.GetFiles(Assert.Single(run.PassFolders), "*.txt").Single()));
                 // The driver stand-in ends with the program that started it.

@@ -1,4 +1,4 @@
-/* Stand-in for Windows' kernel32.dll: the two calls WebAuto makes. Built by 001_WebAuto/WebAuto.csproj
+/* Stand-in for Windows' kernel32.dll: the two calls WebAuto makes. Built by WebAuto/WebAuto.csproj
    into libkernel32.so, which WebAuto.exe.config maps kernel32.dll to (dllmap). */
 static unsigned int error_mode;
 
