@@ -481,18 +481,18 @@ namespace WebAutoUtils
                     {
                         // A missing TestEndOrFailURL rule yields a default struct with a null
                         // NotAllowedValue, so every URL passes.
-                        string noAllowedExelFile = ListOfExceptionRules.FirstOrDefault(i => i.RuleName == ExceptionRuleName.TestEndOrFailURL).NotAllowedValue;
-                        if (noAllowedExelFile != null)
+                        string noAllowedURL = ListOfExceptionRules.FirstOrDefault(i => i.RuleName == ExceptionRuleName.TestEndOrFailURL).NotAllowedValue;
+                        if (noAllowedURL != null)
                         {
-                            if (noAllowedExelFile.Contains(","))
+                            if (noAllowedURL.Contains(","))
                             {
-                                List<String> noAllowedExelFileArray = noAllowedExelFile.Split(',').ToList();
-                                foreach (var item in noAllowedExelFileArray)
+                                List<String> noAllowedURLArray = noAllowedURL.Split(',').ToList();
+                                foreach (var item in noAllowedURLArray)
                                 {
-                                    String testFailURLStripped = item.Trim().Replace(" ", "").Replace("-", "").ToLower();
-                                    String exclFileNoAllowStripped = testFailURL.Trim().Replace(" ", "").Replace("-", "").ToLower();
+                                    String noAllowedURLStripped = item.Trim().Replace(" ", "").Replace("-", "").ToLower();
+                                    String passedURLStripped = testFailURL.Trim().Replace(" ", "").Replace("-", "").ToLower();
 
-                                    if (testFailURLStripped == exclFileNoAllowStripped)
+                                    if (noAllowedURLStripped == passedURLStripped)
                                     {
                                         allowed = false;
                                         break;
@@ -504,7 +504,7 @@ namespace WebAutoUtils
                             {
                                 // Without a comma only trimming and lowercasing apply, so "a-b"
                                 // and "ab" count as different values here.
-                                if (noAllowedExelFile.Trim().ToLower() == testFailURL.Trim().ToLower())
+                                if (noAllowedURL.Trim().ToLower() == testFailURL.Trim().ToLower())
                                 {
                                     allowed = false;
                                 }
@@ -533,20 +533,20 @@ namespace WebAutoUtils
                     {
                         // Same lookup rule as the end URL: a missing TestStartURL rule means a
                         // null value and everything is allowed.
-                        string noAllowedExelFile = ListOfExceptionRules.FirstOrDefault(i => i.RuleName == ExceptionRuleName.TestStartURL).NotAllowedValue;
-                        if (noAllowedExelFile != null)
+                        string noAllowedURL = ListOfExceptionRules.FirstOrDefault(i => i.RuleName == ExceptionRuleName.TestStartURL).NotAllowedValue;
+                        if (noAllowedURL != null)
                         {
-                            if (noAllowedExelFile.Contains(","))
+                            if (noAllowedURL.Contains(","))
                             {
-                                List<String> noAllowedExelFileArray = noAllowedExelFile.Split(',').ToList();
-                                foreach (var item in noAllowedExelFileArray)
+                                List<String> noAllowedURLArray = noAllowedURL.Split(',').ToList();
+                                foreach (var item in noAllowedURLArray)
                                 {
                                     // As with the end URL, list entries match after removing
                                     // spaces and hyphens and lowercasing.
-                                    String testFailURLStripped = item.Trim().Replace(" ", "").Replace("-", "").ToLower();
-                                    String exclFileNoAllowStripped = testStartURL.Trim().Replace(" ", "").Replace("-", "").ToLower();
+                                    String noAllowedURLStripped = item.Trim().Replace(" ", "").Replace("-", "").ToLower();
+                                    String passedURLStripped = testStartURL.Trim().Replace(" ", "").Replace("-", "").ToLower();
 
-                                    if (testFailURLStripped == exclFileNoAllowStripped)
+                                    if (noAllowedURLStripped == passedURLStripped)
                                     {
                                         allowed = false;
                                         break;
@@ -556,7 +556,7 @@ namespace WebAutoUtils
                             }
                             else
                             {
-                                if (noAllowedExelFile.Trim().ToLower() == testStartURL.Trim().ToLower())
+                                if (noAllowedURL.Trim().ToLower() == testStartURL.Trim().ToLower())
                                 {
                                     allowed = false;
                                 }
