@@ -64,7 +64,6 @@ namespace WebAutomation.Browsers.Chrome
         {
             string findValue = "";
             string[] findArray = find.ToString().Replace("Attribute ", "").Replace(" equals ", "^").Split('^');
-            string attribute = findArray[0].Replace("'", "");
             string equals = findArray[findArray.Length - 1].Replace("'", "");
             findValue = equals;
             return findValue;
@@ -160,8 +159,8 @@ namespace WebAutomation.Browsers.Chrome
             get
             {
                 int processId = 0;
-                System.Diagnostics.Process[] chromeProcesss = System.Diagnostics.Process.GetProcessesByName("chrome");
-                foreach (System.Diagnostics.Process chromeProcess in chromeProcesss)
+                System.Diagnostics.Process[] chromeProcesses = System.Diagnostics.Process.GetProcessesByName("chrome");
+                foreach (System.Diagnostics.Process chromeProcess in chromeProcesses)
                 {
                     processId = chromeProcess.Id;
                     break;
@@ -542,10 +541,10 @@ namespace WebAutomation.Browsers.Chrome
                 elements.Add(index, elementProperties);
                 index += 1;
             }
-            int index1 = index + 1;
-            foreach (OpenQA.Selenium.IWebElement inputElement in _chrome.FindElements(OpenQA.Selenium.By.XPath("//a")))
+            int linkIndex = index + 1;
+            foreach (OpenQA.Selenium.IWebElement linkElement in _chrome.FindElements(OpenQA.Selenium.By.XPath("//a")))
             {
-                OpenQA.Selenium.IWebElement element = inputElement;
+                OpenQA.Selenium.IWebElement element = linkElement;
                 ElementProperties elementProperties = new ElementProperties();
                 elementProperties.Exists = true;
                 elementProperties.Element = element;
@@ -561,13 +560,13 @@ namespace WebAutomation.Browsers.Chrome
                 elementProperties.ElementAttributes.Add("Click", _getElementAttribute(element, "onclick"));
                 elementProperties.ElementAttributes.Add("Change", _getElementAttribute(element, "onchange"));
                 elementProperties.ElementAttributes.Add("Href", _getElementAttribute(element, "href"));
-                elements.Add(index1, elementProperties);
-                index1 += 1;
+                elements.Add(linkIndex, elementProperties);
+                linkIndex += 1;
             }
-            int index2 = index1 + 1;
-            foreach (OpenQA.Selenium.IWebElement inputElement in _chrome.FindElements(OpenQA.Selenium.By.XPath("//div")))
+            int divIndex = linkIndex + 1;
+            foreach (OpenQA.Selenium.IWebElement divElement in _chrome.FindElements(OpenQA.Selenium.By.XPath("//div")))
             {
-                OpenQA.Selenium.IWebElement element = inputElement;
+                OpenQA.Selenium.IWebElement element = divElement;
                 ElementProperties elementProperties = new ElementProperties();
                 elementProperties.Exists = true;
                 elementProperties.Element = element;
@@ -583,8 +582,8 @@ namespace WebAutomation.Browsers.Chrome
                 elementProperties.ElementAttributes.Add("Click", _getElementAttribute(element, "onclick"));
                 elementProperties.ElementAttributes.Add("Change", _getElementAttribute(element, "onchange"));
                 elementProperties.ElementAttributes.Add("Href", _getElementAttribute(element, "href"));
-                elements.Add(index2, elementProperties);
-                index2 += 1;
+                elements.Add(divIndex, elementProperties);
+                divIndex += 1;
             }
             return elements;
         }

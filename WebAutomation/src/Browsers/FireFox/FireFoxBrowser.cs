@@ -35,15 +35,13 @@ namespace WebAutomation.Browsers.FireFox {
             if (!File.Exists(rcServerLocation)) {
                 throw (new Exception("The Selenuim RC Server jar file could not found in (" + rcServerLocation + ")."));
             }
-            string _cmdLocation = _javaDirectoryLocation + @"\java.exe";
-            string _rcPathLocation = rcServerLocation;
-            Process _serverProcess = new Process();
-            ProcessStartInfo _processINfo = new ProcessStartInfo();
-            _processINfo.Arguments = " -jar \"" + _rcPathLocation + "\"";
-            _processINfo.FileName = _cmdLocation;
+            string javaExeLocation = _javaDirectoryLocation + @"\java.exe";
+            ProcessStartInfo startInfo = new ProcessStartInfo();
+            startInfo.Arguments = " -jar \"" + rcServerLocation + "\"";
+            startInfo.FileName = javaExeLocation;
             // Only the java.exe process id is kept; the server listens on port 4444, which GoTo
             // expects.
-            _processId = Process.Start(_processINfo).Id;
+            _processId = Process.Start(startInfo).Id;
             // Gives the RC server a moment to start listening before the first GoTo connects; a
             // slow start makes the first Start call fail.
             Thread.Sleep(1000);
@@ -56,7 +54,6 @@ namespace WebAutomation.Browsers.FireFox {
         private string _getFindValue(Constraint find) {
             string returnValue = "";
             string[] arrFind = find.ToString().Replace("Attribute ", "").Replace(" equals ", "^").Split('^');
-            string attributeToFind = arrFind[0].Replace("'", "");
             string valueToFind = arrFind[arrFind.Length - 1].Replace("'", "");
             returnValue = valueToFind;
             return returnValue;
@@ -136,8 +133,7 @@ namespace WebAutomation.Browsers.FireFox {
         /// no match the result is false and the locator is the href one. The value is spliced into
         /// the XPath unescaped, so a single quote in it breaks the expression.
         /// </summary>
-        private bool _getElementLinkXPath(string attributeToGet, ref string xPathLocator) {
-            string attrValue = attributeToGet;
+        private bool _getElementLinkXPath(string attrValue, ref string xPathLocator) {
             bool returnValue = false;
             returnValue = _firefox.IsElementPresent("//a[@id='" + attrValue + "']");
             xPathLocator = "//a[@id='" + attrValue + "']";

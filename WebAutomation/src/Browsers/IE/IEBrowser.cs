@@ -60,7 +60,7 @@ namespace WebAutomation.Browsers.IE
         {
             object divObj = null;
             var div = ie.Div(find);
-            divObj = div.Exists ? (object)div : null;
+            divObj = div.Exists ? div : null;
             return divObj;
         }
 
@@ -245,16 +245,15 @@ namespace WebAutomation.Browsers.IE
             }
 
             // Check-boxes are a bit fickle... so lets try another method by name or ID
-            string[] q = find.ToString().Replace("Attribute ", "").Replace(" equals ", "^").Split('^');
-            string attributeType = q[0].Replace("'", "");
+            string[] findParts = find.ToString().Replace("Attribute ", "").Replace(" equals ", "^").Split('^');
+            string attributeType = findParts[0].Replace("'", "");
             // Only the value part is used below; attributeType is read but never compared, so a
             // value is matched against both Name and Id whatever attribute the constraint named.
-            string value = q[1].Replace("'", "");
+            string value = findParts[1].Replace("'", "");
 
             foreach (CheckBox c in ie.CheckBoxes)
             {
-                string name = c.Name;
-                if (name == value)
+                if (c.Name == value)
                 {
                     checkBox = c;
                     break;
@@ -271,8 +270,7 @@ namespace WebAutomation.Browsers.IE
 
             foreach (CheckBox c in ie.CheckBoxes)
             {
-                string id = c.Id;
-                if (id == value)
+                if (c.Id == value)
                 {
                     checkBox = c;
                     break;
@@ -369,7 +367,7 @@ namespace WebAutomation.Browsers.IE
         {
             bool optionFound = false;
             string exceptionMessage = "";
-            bool watinException = true;
+            bool notSelectList = true;
             SelectList select;
 
             // A failed cast marks the element as not a SelectList, so it is handled as a plain
@@ -377,14 +375,14 @@ namespace WebAutomation.Browsers.IE
             try
             {
                 select = (SelectList)element;
-                watinException = false;
+                notSelectList = false;
             }
             catch (Exception e)
             {
                 exceptionMessage = e.Message;
             }
 
-            if (watinException)
+            if (notSelectList)
             {
                 Element el = (Element)element;
                 el.SetAttributeValue("value", selectListValue);
@@ -406,7 +404,6 @@ namespace WebAutomation.Browsers.IE
             else
             {
                 SelectList selList = (SelectList)element;
-                bool selected = false;
                 int j = 0;
                 foreach (Option op in selList.Options)
                 {
@@ -419,7 +416,6 @@ namespace WebAutomation.Browsers.IE
                         selList.Options[j].Select();
                         selList.Options[j].Click();
                         optionFound = true;
-                        selected = true;
                         break;
                     }
                     j = j + 1;
@@ -541,15 +537,15 @@ namespace WebAutomation.Browsers.IE
 
         private string _getElementAttribute(Element element, string attributeName)
         {
-            string typeAttrValue = "";
+            string attributeValue = "";
             // Attribute reads can throw for some element kinds; failures leave the value empty so
             // one element does not stop the listing.
             try
             {
-                typeAttrValue = element.GetAttributeValue(attributeName);
+                attributeValue = element.GetAttributeValue(attributeName);
             }
             catch (Exception e) { }
-            return typeAttrValue;
+            return attributeValue;
         }
 
         public override Dictionary<int, ElementProperties> Elements()

@@ -57,7 +57,6 @@ namespace WebAutomation.Browsers.Safari
             // The caret is used as the split marker, so a caret inside the searched value cuts the
             // value short.
             string[] splitAttributeFromValue = find.ToString().Replace("Attribute ", "").Replace(" equals ", "^").Split('^');
-            string attributeName = splitAttributeFromValue[0].Replace("'", "");
             string attributeValueToFind = splitAttributeFromValue[splitAttributeFromValue.Length - 1].Replace("'", "");
             
             findValue = attributeValueToFind;
@@ -69,7 +68,7 @@ namespace WebAutomation.Browsers.Safari
         /// match or null. The attribute named in the constraint plays no part, so an id constraint
         /// can still match an element whose name is that value.
         /// </summary>
-        private IWebElement _getChromeWebElement(Constraint find, string attributeValue = "", bool checkIframe = false, IWebElement iframe = null)
+        private IWebElement _getSafariWebElement(Constraint find, string attributeValue = "", bool checkIframe = false, IWebElement iframe = null)
         {
             // A lookup outside a frame starts from the page. Switching into the frame happens
             // before the lookup, so the search runs inside the frame; the driver stays switched
@@ -145,7 +144,7 @@ namespace WebAutomation.Browsers.Safari
         public override ElementProperties Button(Constraint find)
         {
             ElementProperties elementPro = new ElementProperties();
-            IWebElement webElement = _getChromeWebElement(find);
+            IWebElement webElement = _getSafariWebElement(find);
             if (webElement != null)
             {
                 elementPro.Element = webElement;
@@ -173,7 +172,7 @@ namespace WebAutomation.Browsers.Safari
         public override ElementProperties CheckBox(Constraint find)
         {
             ElementProperties elementPro = new ElementProperties();
-            IWebElement webElement = _getChromeWebElement(find);
+            IWebElement webElement = _getSafariWebElement(find);
             if (webElement != null)
             {
                 elementPro.Element = webElement;
@@ -185,7 +184,7 @@ namespace WebAutomation.Browsers.Safari
         public override object Div(Constraint find)
         {
             IWebElement div = null;
-            div = _getChromeWebElement(find);
+            div = _getSafariWebElement(find);
 
             return div;
         }
@@ -208,7 +207,7 @@ namespace WebAutomation.Browsers.Safari
         public override ElementProperties Element(Constraint find)
         {
             ElementProperties elementPro = new ElementProperties();
-            IWebElement webElement = _getChromeWebElement(find);
+            IWebElement webElement = _getSafariWebElement(find);
             if (webElement != null)
             {
                 elementPro.Element = webElement;
@@ -279,7 +278,7 @@ namespace WebAutomation.Browsers.Safari
             _safari.SwitchTo().Frame(iframeElement);
             ElementProperties elementPro = new ElementProperties();
             // The driver is already in the frame, so the helper is given no frame to switch to.
-            IWebElement webElement = _getChromeWebElement(null, idOrNameOrClassOrValue, true, null);
+            IWebElement webElement = _getSafariWebElement(null, idOrNameOrClassOrValue, true, null);
             if (webElement != null)
             {
                 elementPro.Element = webElement;
@@ -300,16 +299,16 @@ namespace WebAutomation.Browsers.Safari
         public override string Html()
         {
             string html = "";
-            bool gotHtml = false;
+            bool readFailed = false;
             try
             {
                 html = this._safari.PageSource;
             }
             catch
             {
-                gotHtml = true;
+                readFailed = true;
             }
-            if (gotHtml || string.IsNullOrEmpty(html))
+            if (readFailed || string.IsNullOrEmpty(html))
             {
                 _safari.SwitchTo().DefaultContent();
                 html = this._safari.PageSource;
@@ -334,7 +333,7 @@ namespace WebAutomation.Browsers.Safari
         public override ElementProperties Link(string attributeValue)
         {
             ElementProperties elementPro = new ElementProperties();
-            IWebElement webElement = _getChromeWebElement(null, attributeValue);
+            IWebElement webElement = _getSafariWebElement(null, attributeValue);
             if (webElement != null)
             {
                 elementPro.Element = webElement;
@@ -355,10 +354,10 @@ namespace WebAutomation.Browsers.Safari
             var iframeElement = iframeElements[iframeIndex];
             _safari.SwitchTo().Frame(iframeElement);
 
-            var iframeRefreshedElements = _safari.FindElements(OpenQA.Selenium.By.XPath("//a"));
+            var iframeLinks = _safari.FindElements(OpenQA.Selenium.By.XPath("//a"));
 
             int addCounter = 0;
-            foreach (var link in iframeRefreshedElements)
+            foreach (var link in iframeLinks)
             {
                 frameLinks.Add(addCounter, link);
                 addCounter++;
@@ -378,8 +377,8 @@ namespace WebAutomation.Browsers.Safari
             var iframeElement = iframeElements[iframeIndex];
             _safari.SwitchTo().Frame(iframeElement);
 
-            var iframeRefreshedElements = _safari.FindElements(OpenQA.Selenium.By.XPath("//a"));
-            var link = iframeRefreshedElements[linkIndex];
+            var iframeLinks = _safari.FindElements(OpenQA.Selenium.By.XPath("//a"));
+            var link = iframeLinks[linkIndex];
             linkValue = link.GetAttribute(attributeName);
 
             return linkValue;
@@ -393,8 +392,8 @@ namespace WebAutomation.Browsers.Safari
             var iframeElement = iframeElements[iframeIndex];
             _safari.SwitchTo().Frame(iframeElement);
 
-            var iframeRefreshedElements = _safari.FindElements(OpenQA.Selenium.By.XPath("//a"));
-            var link = iframeRefreshedElements[linkIndex];
+            var iframeLinks = _safari.FindElements(OpenQA.Selenium.By.XPath("//a"));
+            var link = iframeLinks[linkIndex];
             className = link.GetAttribute("class");
 
             return className;
@@ -408,7 +407,7 @@ namespace WebAutomation.Browsers.Safari
         public override ElementProperties SelectList(Constraint find)
         {
             ElementProperties elementPro = new ElementProperties();
-            IWebElement webElement = _getChromeWebElement(find);
+            IWebElement webElement = _getSafariWebElement(find);
             if (webElement != null)
             {
                 elementPro.Element = webElement;
@@ -424,7 +423,7 @@ namespace WebAutomation.Browsers.Safari
         public override ElementProperties TextField(Constraint find)
         {
             ElementProperties elementPro = new ElementProperties();
-            IWebElement webElement = _getChromeWebElement(find);
+            IWebElement webElement = _getSafariWebElement(find);
             if (webElement != null)
             {
                 elementPro.Element = webElement;
@@ -441,7 +440,7 @@ namespace WebAutomation.Browsers.Safari
             _safari.SwitchTo().Frame(iframeElement);
 
             ElementProperties elementPro = new ElementProperties();
-            IWebElement webElement = _getChromeWebElement(find, "", true);
+            IWebElement webElement = _getSafariWebElement(find, "", true);
             if (webElement != null)
             {
                 elementPro.Element = webElement;
@@ -458,7 +457,7 @@ namespace WebAutomation.Browsers.Safari
             _safari.SwitchTo().Frame(iframeElement);
 
             ElementProperties elementPro = new ElementProperties();
-            IWebElement webElement = _getChromeWebElement(find, "", true);
+            IWebElement webElement = _getSafariWebElement(find, "", true);
             if (webElement != null)
             {
                 elementPro.Element = webElement;
@@ -502,7 +501,7 @@ namespace WebAutomation.Browsers.Safari
             _safari.SwitchTo().DefaultContent();
             foreach (IWebElement webElement in _safari.FindElements(By.XPath("//input")))
             {
-                IWebElement element = (IWebElement)webElement;
+                IWebElement element = webElement;
                 ElementProperties elementPro = new ElementProperties();
                 elementPro.Exists = true;
                 elementPro.Element = element;
@@ -524,7 +523,7 @@ namespace WebAutomation.Browsers.Safari
             int anchorAddCounter = addCounter + 1;
             foreach (IWebElement webElement in _safari.FindElements(By.XPath("//a")))
             {
-                IWebElement element = (IWebElement)webElement;
+                IWebElement element = webElement;
                 ElementProperties elementPro = new ElementProperties();
                 elementPro.Exists = true;
                 elementPro.Element = element;
@@ -546,7 +545,7 @@ namespace WebAutomation.Browsers.Safari
             int divAddCounter = anchorAddCounter + 1;
             foreach (IWebElement webElement in _safari.FindElements(By.XPath("//div")))
             {
-                IWebElement element = (IWebElement)webElement;
+                IWebElement element = webElement;
                 ElementProperties elementPro = new ElementProperties();
                 elementPro.Exists = true;
                 elementPro.Element = element;
@@ -587,7 +586,7 @@ namespace WebAutomation.Browsers.Safari
         public override ElementProperties RadioButton(Constraint find)
         {
             ElementProperties elementPro = new ElementProperties();
-            IWebElement webElement = _getChromeWebElement(find);
+            IWebElement webElement = _getSafariWebElement(find);
             if (webElement != null)
             {
                 elementPro.Element = webElement;
