@@ -5,11 +5,10 @@ using WatiN.Core;
 using WatiN.Core.Constraints;
 using WatiN.Core.Native.Windows;
 using System.IO;
-using webbrowserobject = WebAutomation.Browsers.WebBrowserObject;
 
 namespace WebAutomation.Browsers.IE
 {
-    public class IEBrowser : webbrowserobject
+    public class IEBrowser : WebBrowserObject
     {
         private WatiN.Core.IE ie;
 
@@ -453,7 +452,7 @@ namespace WebAutomation.Browsers.IE
             return elProps;
         }
 
-        public override void TypeText(object textField, string textValueToType, webbrowserobject webBrowserObject)
+        public override void TypeText(object textField, string textValueToType, WebBrowserObject webBrowserObject)
         {
             Element txt = (Element)textField;
             // Read-only fields reject typed input, so their value is set by script through the
@@ -611,7 +610,7 @@ namespace WebAutomation.Browsers.IE
             throw new NotSupportedException();
         }
 
-        public override void KeyPressEnter(object textField, string keyName, webbrowserobject browserObject)
+        public override void KeyPressEnter(object textField, string keyName, WebBrowserObject browserObject)
         {
             Element txt = (Element)textField;
             // Sends a carriage return as the Enter key; keyName and browserObject are not used.
