@@ -223,8 +223,7 @@ namespace WebAutomation
             // variable's value before the Data check runs.
             if (valueOne.Contains("Variable"))
             {
-                string variableName = TestCommands.GetVariable(valueOne.Replace("Variable[", "").Replace("]", ""));
-                valueOne = variableName;
+                valueOne = TestCommands.GetVariable(valueOne.Replace("Variable[", "").Replace("]", ""));
             }
 
 
@@ -251,8 +250,7 @@ namespace WebAutomation
 
             if (valueTwo.Contains("Variable"))
             {
-                string variableName = TestCommands.GetVariable(valueTwo.Replace("Variable[", "").Replace("]", ""));
-                valueTwo = variableName;
+                valueTwo = TestCommands.GetVariable(valueTwo.Replace("Variable[", "").Replace("]", ""));
 
             }
 

@@ -119,7 +119,7 @@ namespace WebAutomation
             {
                 // The third ':' field names the DataSet; without it the step throws, and since
                 // this is outside the inner try the error reaches the caller.
-                dataSetName = valueFromParam[2].ToString();
+                dataSetName = valueFromParam[2];
             }
             catch
             {
@@ -186,9 +186,7 @@ namespace WebAutomation
         public virtual DataSet ExecuteSql(string dbConnectionString, string sqlToRun, string dataSetName)
         {
 
-            string dst_name = dataSetName;
-
-            DataSet myDataSet = new DataSet(dst_name);
+            DataSet myDataSet = new DataSet(dataSetName);
 
             using (SqlConnection conn = new SqlConnection(dbConnectionString))
             {
@@ -270,12 +268,12 @@ namespace WebAutomation
 
                     if (sqlCmdNewVariableName.Contains("Variable"))
                     {
-                        var variableA = sqlCmdNewVariableName.Replace("Variable[", "").Replace("]", "");
+                        var variableName = sqlCmdNewVariableName.Replace("Variable[", "").Replace("]", "");
 
-                        variableA = variableA.Replace("Variable", "");
-                        var sqlCmdNewVariableNameA = TestCommands.GetVariable(variableA);
+                        variableName = variableName.Replace("Variable", "");
+                        var variableValue = TestCommands.GetVariable(variableName);
 
-                        sqlCmdNewVariableName = sqlCmdNewVariableName.Replace("Variable[", sqlCmdNewVariableNameA).Replace("]", "").Replace(variableA.Replace("'", ""), "");
+                        sqlCmdNewVariableName = sqlCmdNewVariableName.Replace("Variable[", variableValue).Replace("]", "").Replace(variableName.Replace("'", ""), "");
 
                     }
                                       

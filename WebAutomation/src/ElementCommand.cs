@@ -312,24 +312,24 @@ namespace WebAutomation
         /// </summary>
         public WebAutomation.Browsers.WebBrowserObject.ElementProperties GetCheckBoxElement(string checkBoxValue, string checkBoxId = "")
         {
-            WebAutomation.Browsers.WebBrowserObject.ElementProperties _checkBox1 = new WebAutomation.Browsers.WebBrowserObject.ElementProperties();
+            WebAutomation.Browsers.WebBrowserObject.ElementProperties checkBox = new WebAutomation.Browsers.WebBrowserObject.ElementProperties();
 
 
-            _checkBox1 = BrowserObject.CheckBox(WatiN.Core.Find.ByValue(checkBoxValue));
+            checkBox = BrowserObject.CheckBox(WatiN.Core.Find.ByValue(checkBoxValue));
 
             if (!string.IsNullOrEmpty(checkBoxId))
             {
-                if (!_checkBox1.Exists)
+                if (!checkBox.Exists)
                 {
-                    _checkBox1 = BrowserObject.CheckBox(WatiN.Core.Find.ById(checkBoxId));
+                    checkBox = BrowserObject.CheckBox(WatiN.Core.Find.ById(checkBoxId));
                 }
             }
 
-            if (!_checkBox1.Exists)
+            if (!checkBox.Exists)
             {
-                _checkBox1.Exists=false;
+                checkBox.Exists=false;
             }
-            return _checkBox1;
+            return checkBox;
         }
 
        
@@ -339,31 +339,31 @@ namespace WebAutomation
         /// </summary>
         public WebAutomation.Browsers.WebBrowserObject.ElementProperties GetSelectElement(string selectListId)
         {
-            WebAutomation.Browsers.WebBrowserObject.ElementProperties _selectElement1 = new WebAutomation.Browsers.WebBrowserObject.ElementProperties();
+            WebAutomation.Browsers.WebBrowserObject.ElementProperties selectElement = new WebAutomation.Browsers.WebBrowserObject.ElementProperties();
 
 
-            _selectElement1 = BrowserObject.SelectList(WatiN.Core.Find.ById(selectListId));
-            if (!_selectElement1.Exists)
+            selectElement = BrowserObject.SelectList(WatiN.Core.Find.ById(selectListId));
+            if (!selectElement.Exists)
             {
-                _selectElement1 = BrowserObject.SelectList(WatiN.Core.Find.ByName(selectListId));
+                selectElement = BrowserObject.SelectList(WatiN.Core.Find.ByName(selectListId));
             }
-            if (!_selectElement1.Exists)
+            if (!selectElement.Exists)
             {
-                _selectElement1 = BrowserObject.SelectList(WatiN.Core.Find.ByClass(selectListId));
+                selectElement = BrowserObject.SelectList(WatiN.Core.Find.ByClass(selectListId));
             }
-            if (!_selectElement1.Exists)
+            if (!selectElement.Exists)
             {
-                _selectElement1 = _getElementFromIFrame(BrowserObject, selectListId);
+                selectElement = _getElementFromIFrame(BrowserObject, selectListId);
             }
 
-            if (!_selectElement1.Exists)
+            if (!selectElement.Exists)
             {
-                _selectElement1.Exists=false;
+                selectElement.Exists=false;
             }
 
 
             
-            return _selectElement1;
+            return selectElement;
         }
 
         /// <summary>

@@ -59,8 +59,8 @@ namespace WebAutomation
                         {
                             // Line breaks and outer spaces from the test file are stripped before
                             // matching.
-                            string LinkText = parameter[1].Replace("\r\n", "").Trim();
-                            link = this.GetLink(LinkText);
+                            string linkText = parameter[1].Replace("\r\n", "").Trim();
+                            link = this.GetLink(linkText);
                             if (!link.Exists)
                             {
                                 testLineResult.LineMessage = "Could not find link :" + parameter[1];
@@ -73,11 +73,11 @@ namespace WebAutomation
                         }
                     case "clicktext":
                         {
-                            string LinkText = parameter[1].Replace("\r\n", "").Trim();
+                            string linkText = parameter[1].Replace("\r\n", "").Trim();
                             // A missing or non-numeric index throws, and the catch below turns
                             // that into a framework error.
                             int index = System.Convert.ToInt32(parameter[2].Replace("\r\n", "").Trim());
-                            link = this.GetLinkByText(LinkText, index);
+                            link = this.GetLinkByText(linkText, index);
 
 
                             if (!link.Exists)
@@ -99,10 +99,10 @@ namespace WebAutomation
                     case "click":
                         {
                             string linkUrl = browserObject.GetLinkAttributeValue(link.Element, "href");
-                            bool onclick = !string.IsNullOrEmpty(browserObject.GetLinkAttributeValue(link.Element, "onclick"));
+                            bool hasOnclick = !string.IsNullOrEmpty(browserObject.GetLinkAttributeValue(link.Element, "onclick"));
                             // A javascript href with an onclick is clicked and then its script is
                             // run directly as well.
-                            if (linkUrl.Contains("javascript") && onclick)
+                            if (linkUrl.Contains("javascript") && hasOnclick)
                             {
 
                                 this.LinkClick(link.Element);
@@ -121,10 +121,10 @@ namespace WebAutomation
                     case "clicktext":
                         {
                             string linkUrl = browserObject.GetLinkAttributeValue(link.Element, "href");
-                            bool onclick = !string.IsNullOrEmpty(browserObject.GetLinkAttributeValue(link.Element, "onclick"));
+                            bool hasOnclick = !string.IsNullOrEmpty(browserObject.GetLinkAttributeValue(link.Element, "onclick"));
                             // Unlike "click", this branch only runs the script and does not click
                             // the link.
-                            if (linkUrl.Contains("javascript") && onclick)
+                            if (linkUrl.Contains("javascript") && hasOnclick)
                             {
                                 this.RunJSScript(linkUrl);
                             }

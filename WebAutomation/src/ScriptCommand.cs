@@ -127,45 +127,33 @@ namespace WebAutomation
         {
             string rtnString = execStatement;
             string fieldValue = execStatement;
-            string[] items;
-            Dictionary<string, string> d = new Dictionary<string, string>();
-            string keyOrValueExists = "";
-            string keyOrValueExists1 = "";
-            string keyOrValueExists2 = "";
-            string keyOrValueExists3 = "";
-            string keyOrValueExists4 = "";
-            string keyOrValueExists5 = "";
-            string rtnStringEx = "";
-
-            string execStatement1 = execStatement;
+            Dictionary<string, string> steps = new Dictionary<string, string>();
 
             // Splitting on spaces means a step must have no spaces inside it, or its key is cut
             // short.
-            string[] itms = execStatement1.Split(' ');
-            foreach (string item in itms)
+            string[] items = execStatement.Split(' ');
+            foreach (string item in items)
             {
               
                
                     if (item.StartsWith("("))
                     {
                         // Keys have the brackets removed, so a repeated step is added once.
-                        if (!d.ContainsKey(item.Split(')')[0].Replace("(", "")))
+                        if (!steps.ContainsKey(item.Split(')')[0].Replace("(", "")))
                         {
-                            string key1 = item;
-                            string[] keytp1 = key1.Split(')');
-                            string key = keytp1[0].Replace("(", "");
+                            string key = item.Split(')')[0].Replace("(", "");
 
-                            d.Add(key, "");
+                            steps.Add(key, "");
                         }
                     }
                 
             }
 
 
-            Dictionary<string, string> newD = new Dictionary<string, string>();
+            Dictionary<string, string> stepResults = new Dictionary<string, string>();
 
 
-            foreach (KeyValuePair<string, string> row in d)
+            foreach (KeyValuePair<string, string> row in steps)
             {
                 //'COMMAND ? PARAMETER'
                 //GetMySQLDataCommand?Select max(OptyNo) AS NewOptyNo from optyentry ?COLUMN?NewOptyNo|Excel[22]
@@ -186,14 +174,13 @@ namespace WebAutomation
                 TestLineResult nestedLineResult = new TestLineResult();
                 bool passed = TestCommands.DoExecuteTestCommand(testCommand, _browserObject, parameters, _url, _testRepo, _testResultLocation, _dbConnString, ref _dataFromDB, ref nestedLineResult, ref stopTest, testDataExceptionRules);
 
-                newD.Add(row.Key, passed.ToString().ToLower());
+                stepResults.Add(row.Key, passed.ToString().ToLower());
 
             }
 
-            d = new Dictionary<string, string>();
-            d = newD;
+            steps = stepResults;
 
-            foreach (KeyValuePair<string, string> row in d)
+            foreach (KeyValuePair<string, string> row in steps)
             {
                 // A quoted key, as in ('Valid?btn|id'), is replaced with its bare result, since a
                 // quote starts a VBScript comment.

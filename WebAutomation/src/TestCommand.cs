@@ -40,8 +40,6 @@ namespace WebAutomation
                     //----
                     case "exec":
                         {
-                            string waitMode = "";
-                            string file = "";
                             string testMode = "";
                             bool ok = false;
                             try

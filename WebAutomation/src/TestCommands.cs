@@ -210,17 +210,17 @@ namespace WebAutomation
                 // Data[ and Variable[ is left unchanged.
                 if (_commandParameters[1].Contains("Data[") && !_commandParameters[1].Contains("Variable["))
                 {
-                    string foo = _getDataVariable(_commandParameters);
+                    string resolvedParameter = _getDataVariable(_commandParameters);
                     // A failed lookup still replaces the parameter with the error text, and the
                     // step still runs; the result set here is discarded when the handler fills in
                     // testLineResult.
-                    if (foo.Contains("Error."))
+                    if (resolvedParameter.Contains("Error."))
                     {
                         testLineResult.LinePassed = false;
                         testLineResult.LineCommand = _commandParameters[0];
-                        testLineResult.LineMessage = foo; 
+                        testLineResult.LineMessage = resolvedParameter; 
                     }
-                    _commandParameters[1] = foo; 
+                    _commandParameters[1] = resolvedParameter; 
                 }
                 // Resolves Variable[...] placeholders. For example, "x:Variable[Name]" gives the
                 // words x, Variable and Name. The word after each "Variable" is replaced by its
@@ -228,21 +228,19 @@ namespace WebAutomation
                 if (_commandParameters[1].Contains("Variable[") && !_commandParameters[1].Contains("Data["))
                 {
                     //Need to parse for other variables that are inside of variables
-                    string str = _commandParameters[1];
-                    MatchCollection varsFound = regexSQLVariable.Matches(str);
+                    MatchCollection varsFound = regexSQLVariable.Matches(_commandParameters[1]);
                     string[] availableVarsFound = new string[varsFound.Count];
                     int x = 0;
-                    foreach (Match varfoo in varsFound)
+                    foreach (Match varMatch in varsFound)
                     {
-                        availableVarsFound[x] = varfoo.Groups[1].Value;
+                        availableVarsFound[x] = varMatch.Groups[1].Value;
                         x++;
                     }
                     List<string> listOfVariables = new List<string>();
                     x = 0;
                     foreach (string varFoundMatch in availableVarsFound)
                     {
-                        string foundItem = varFoundMatch;
-                        if (foundItem == "Variable")
+                        if (varFoundMatch == "Variable")
                             listOfVariables.Add(availableVarsFound[x + 1]);
                         x++;
                     }
@@ -357,8 +355,7 @@ namespace WebAutomation
         private static string _getDataKeyPartName(string dataSetName)
         {
             int testId = WebAuto.TestId; 
-            string _dataKeyPart = dataSetName + _testName + _testFileName + "_" + testId;
-            return _dataKeyPart; 
+            return dataSetName + _testName + _testFileName + "_" + testId;
         }
 
         private static void _createInMemoryDataVariables(DataSet dataFromDB)
@@ -385,10 +382,10 @@ namespace WebAutomation
         /// but a '|' wins over ';', and a ';' wins over ':'. The result is
         /// "key&lt;sep&gt;cellValue".
         /// </summary>
-        private string _getDataVariable(string[] _commandParameters)
+        private string _getDataVariable(string[] commandParameters)
         {
             char charSeperator = ':';
-            string dataHolder = _commandParameters[1];
+            string dataHolder = commandParameters[1];
             if (dataHolder.Contains(":"))
                 charSeperator = ':';
             if (dataHolder.Contains(";"))
@@ -396,19 +393,19 @@ namespace WebAutomation
             if (dataHolder.Contains("|"))
                 charSeperator = '|';
 
-            string[] datahold = dataHolder.Split(charSeperator);
-            string dataKey = datahold[0];
-            string temp = datahold[1]; //Data[Resultset,3,1] remove "Data[", remove "]" and split by , separator
-            string[] temp1 = temp.Replace("Data[", "").Replace("]", "").Split(',');
-            string dataSetName = temp1[0];
-            int rowPosition = Convert.ToInt32(temp1[1]);
-            int colPosition = Convert.ToInt32(temp1[2]);
+            string[] dataParts = dataHolder.Split(charSeperator);
+            string dataKey = dataParts[0];
+            string dataReference = dataParts[1]; //Data[Resultset,3,1] remove "Data[", remove "]" and split by , separator
+            string[] dataArguments = dataReference.Replace("Data[", "").Replace("]", "").Split(',');
+            string dataSetName = dataArguments[0];
+            int rowPosition = Convert.ToInt32(dataArguments[1]);
+            int colPosition = Convert.ToInt32(dataArguments[2]);
             int dataIndex = 0;
             try
             {
                 // The recordset number is optional; if it is missing or not a number, it defaults
                 // to 0.
-                dataIndex = Convert.ToInt32(temp1[3]); //The recordset number
+                dataIndex = Convert.ToInt32(dataArguments[3]); //The recordset number
             }
             catch
             { 
@@ -628,10 +625,9 @@ namespace WebAutomation
             string processToKill = "IExplore.exe";
             GetBrowserType(ref processName, ref processToKill, null, "");
             bool isError = false;
-            int foo = processId; 
             try
             {
-                Process p = Process.GetProcessById(foo); 
+                Process p = Process.GetProcessById(processId); 
                 if (p != null)
                 {
                     p.Kill();

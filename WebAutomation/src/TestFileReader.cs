@@ -95,10 +95,9 @@ namespace WebAutomation
 
                 if (System.IO.File.Exists(testline)) 
                 {
-                    string textfile = testline;
                     string line = "";
 
-                    using (System.IO.StreamReader sr = new System.IO.StreamReader(textfile))
+                    using (System.IO.StreamReader sr = new System.IO.StreamReader(testline))
                     {
                         while ((line = sr.ReadLine()) != null)
                         {

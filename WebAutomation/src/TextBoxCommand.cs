@@ -50,10 +50,9 @@ namespace WebAutomation
                         {
 
                             //Type:txtName:myusername|Type:txtPassword:mypassword
-                            string str = parameter[1];
                             // Only the part before the first colon is used; Enter is sent with
                             // empty text.
-                            string nameID = str.Split(':')[0];
+                            string nameID = parameter[1].Split(':')[0];
                             string valueToType = "";
 
                             textBox = this.GetTextBox(nameID);
@@ -109,9 +108,9 @@ namespace WebAutomation
                                     string val = valueToType;
                                     if (varName.Contains("+"))
                                     {
-                                        string[] rnd = varName.Split('+');
-                                        varName = rnd[1];
-                                        val = rnd[0] + valueToType;
+                                        string[] prefixAndVarName = varName.Split('+');
+                                        varName = prefixAndVarName[1];
+                                        val = prefixAndVarName[0] + valueToType;
 
                                     }
 

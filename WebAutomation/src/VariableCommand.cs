@@ -47,13 +47,12 @@ namespace WebAutomation
                     {
                         //Got a date/time string.  It has : in it which will cause problems
                         //Need to separate the variableName, : and variableValue
-                        string someFoo = parameter[1];
 
                         // Only the leading name is taken off. Every ':' becomes '!', and the
                         // name/value separator is put back by replacing the first ":!" pair; a
                         // Data?Exec step turns the '!' back into ':'.
-                        string part1 = someFoo.Substring(variableName.Length).Replace(":", "!");
-                        parameter[1] = variableName + ":" + part1.Replace(":!", ":");
+                        string maskedValue = parameter[1].Substring(variableName.Length).Replace(":", "!");
+                        parameter[1] = variableName + ":" + maskedValue.Replace(":!", ":");
                         parameter[1] = parameter[1].Replace(":!", ":"); 
                     }
                     // The value is everything after the first ':', further colons included.
@@ -61,9 +60,9 @@ namespace WebAutomation
                     variableValue = variableValue.Replace("~\\", ":\\"); 
                     if (variableValue.Contains("Excel["))
                     {
-                        // "Excel[n]" is replaced by the cell read for row n.
-                        int excelRowIndex = Convert.ToInt32(variableValue.Replace("Excel[", "").Replace("]", ""));
-                        variableValue = TestFileReader.GetExcelColumnData(excelRowIndex); 
+                        // "Excel[n]" is replaced by the cell in column n of the first row that has one.
+                        int excelColumnIndex = Convert.ToInt32(variableValue.Replace("Excel[", "").Replace("]", ""));
+                        variableValue = TestFileReader.GetExcelColumnData(excelColumnIndex); 
                     }
 
 

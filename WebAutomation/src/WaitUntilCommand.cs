@@ -23,8 +23,6 @@ namespace WebAutomation
                                                 string testResultLocation, string dbConnString, ref DataSet dataFromDB,
                                                 ref TestLineResult testLineResult, ref bool stopTest, ITestDataExceptionRules testDataExceptionRules)
         {
-            Element element = null;
-            Div div = null; 
 
             string sub_command = parameter[0];
 

@@ -31,7 +31,7 @@ namespace WebAutomation
 
         /// <summary>
         /// The outer key is the test and the inner key is the pass. -1 holds an empty seed list, 0
-        /// and up hold the pass index, and zz + 1 holds results recorded after an exception.
+        /// and up hold the pass index, and passIndex + 1 holds results recorded after an exception.
         /// </summary>
         public Dictionary<TestData, Dictionary<int, List<TestLineResult>>> TestResults = new Dictionary<TestData, Dictionary<int, List<TestLineResult>>>();
 
@@ -144,14 +144,14 @@ namespace WebAutomation
 
                         // Lines are joined with CR LF, the separator TestFileReader strips, on
                         // every platform.
-                        using (System.IO.StreamReader aa = new System.IO.StreamReader(file))
+                        using (System.IO.StreamReader reader = new System.IO.StreamReader(file))
                         {
-                            while ((line = aa.ReadLine()) != null)
+                            while ((line = reader.ReadLine()) != null)
                             {
                                 _testLines = _testLines + line + "\r\n";
                             }
                             TestLines.Add(c, _testLines);
-                            aa.Close();
+                            reader.Close();
                         }
                     }
                     catch
@@ -165,8 +165,7 @@ namespace WebAutomation
             {
                 // In a folder, only ".txt" files are read. Each is keyed by its position in the
                 // directory listing, so other files leave gaps in the keys.
-                bool directoryExsist = Directory.Exists(TestLinesOrtestFilePath);
-                if (directoryExsist)
+                if (Directory.Exists(TestLinesOrtestFilePath))
                 {
                     List<string> listOfFiles = Directory.GetFiles(TestLinesOrtestFilePath).ToList();
                     int x = 0;
@@ -179,14 +178,14 @@ namespace WebAutomation
                             FileInfo fileInfo = new FileInfo(file);
                             if (fileInfo.Extension == ".txt")
                             {
-                                using (System.IO.StreamReader aa = new System.IO.StreamReader(fileInfo.FullName))
+                                using (System.IO.StreamReader reader = new System.IO.StreamReader(fileInfo.FullName))
                                 {
-                                    while ((line = aa.ReadLine()) != null)
+                                    while ((line = reader.ReadLine()) != null)
                                     {
                                         fileContents = fileContents + line + "\r\n";
                                     }
 
-                                    aa.Close();
+                                    reader.Close();
                                 }
                                 TestLines.Add(x, fileContents);
                             }
@@ -204,14 +203,14 @@ namespace WebAutomation
                     {
                         string line;
 
-                        using (System.IO.StreamReader aa = new System.IO.StreamReader(TestLinesOrtestFilePath))
+                        using (System.IO.StreamReader reader = new System.IO.StreamReader(TestLinesOrtestFilePath))
                         {
-                            while ((line = aa.ReadLine()) != null)
+                            while ((line = reader.ReadLine()) != null)
                             {
                                 _testLines = _testLines + line + "\r\n";
                             }
 
-                            aa.Close();
+                            reader.Close();
                         }
                     }
                     catch
@@ -314,8 +313,7 @@ namespace WebAutomation
             }
             foreach (KeyValuePair<int,string> kvp in TestLines)
             {
-                string currentTestLines = kvp.Value;
-                _testLines = currentTestLines;
+                _testLines = kvp.Value;
                 var testFileReader = new TestFileReader(_testLines);
                 // A script that sets no iteration count (0) still runs once.
                 iterations = testFileReader.GetNoOfIterations(_testLines);
@@ -331,7 +329,7 @@ namespace WebAutomation
                 TestFileReader.HasRemoveExcelDataBeenCalled = false;
 
                 bool testFailed = false;
-                for (int zz = 0; zz <= _noOfIterations - 1; zz++)
+                for (int passIndex = 0; passIndex <= _noOfIterations - 1; passIndex++)
                 {
                     TestData testData = new TestData();
                     List<TestLineResult> listOfTestLineResults = new List<TestLineResult>();
@@ -443,7 +441,7 @@ namespace WebAutomation
                         // Each pass writes to its own subfolder named with the run's start ticks
                         // and the pass index, e.g. <results>\<ticks>_0 for the first pass and
                         // <ticks>_1 for the second. Folders are created only outside debug mode.
-                        testResultsLocation = testResultsLocation + @"\" + testTime + "_" + zz.ToString();
+                        testResultsLocation = testResultsLocation + @"\" + testTime + "_" + passIndex.ToString();
                         if (!_isDebugMode)
                         {
                             if (!Directory.Exists(testResultsLocation))
@@ -497,10 +495,10 @@ namespace WebAutomation
                         // seeds an empty list.
                         if (!TestResults.ContainsKey(testData))
                         {
-                            Dictionary<int, List<TestLineResult>> kv1 = new Dictionary<int, List<TestLineResult>>();
+                            Dictionary<int, List<TestLineResult>> passResults = new Dictionary<int, List<TestLineResult>>();
 
-                            kv1.Add(-1, new List<TestLineResult>());
-                            TestResults.Add(testData, kv1);
+                            passResults.Add(-1, new List<TestLineResult>());
+                            TestResults.Add(testData, passResults);
                         }
 
 
@@ -549,7 +547,7 @@ namespace WebAutomation
                         // before the next pass starts another.
                         _stopVideoRecording(testResultsLocation);
 
-                        TestResults[testData].Add(zz, listOfTestLineResults);
+                        TestResults[testData].Add(passIndex, listOfTestLineResults);
                         globalError = "";
                     }
                     catch (Exception ex)
@@ -564,19 +562,19 @@ namespace WebAutomation
                             listOfTestLineResults = new List<TestLineResult>();
                             listOfTestLineResults.Add(testLineResult);
                             // The error is filed under a key from TestFileReader.GetTestData and
-                            // under pass number zz + 1. Dictionary.Add throws if that pass number
+                            // under pass number passIndex + 1. Dictionary.Add throws if that pass number
                             // is already present, and the empty catch below absorbs it.
                             TestData currentTest = new TestData();
                             currentTest = TestFileReader.GetTestData(_testLines);
                             if (!TestResults.ContainsKey(currentTest))
                             {
-                                Dictionary<int, List<TestLineResult>> kv1 = new Dictionary<int, List<TestLineResult>>();
-                                kv1.Add(zz + 1, listOfTestLineResults);
-                                TestResults.Add(currentTest, kv1);
+                                Dictionary<int, List<TestLineResult>> passResults = new Dictionary<int, List<TestLineResult>>();
+                                passResults.Add(passIndex + 1, listOfTestLineResults);
+                                TestResults.Add(currentTest, passResults);
                             }
                             else
                             {
-                                TestResults[currentTest].Add(zz + 1, listOfTestLineResults);
+                                TestResults[currentTest].Add(passIndex + 1, listOfTestLineResults);
                             }
                         }
                         catch
@@ -608,7 +606,7 @@ namespace WebAutomation
                     }
                     if (!_isDebugMode)
                     {
-                        _createTestResultsFile(testName, testFileName, testDescription, testResultsLocation, new Dictionary<TestData, Dictionary<int, List<TestLineResult>>> { { testData, new Dictionary<int, List<TestLineResult>> { { zz, listOfTestLineResults } } } }, zz);
+                        _createTestResultsFile(testName, testFileName, testDescription, testResultsLocation, new Dictionary<TestData, Dictionary<int, List<TestLineResult>>> { { testData, new Dictionary<int, List<TestLineResult>> { { passIndex, listOfTestLineResults } } } }, passIndex);
                     }
                     // Command data and variables are static on TestCommands. They are reset after
                     // every pass so one pass's database rows and variables do not carry into the
@@ -759,13 +757,13 @@ namespace WebAutomation
             fileContents.AppendLine("Test Description:"+testDescription);
             fileContents.AppendLine("Commands:");
             int noOfErrors = 0;
-            foreach (KeyValuePair<TestData, Dictionary<int, List<TestLineResult>>> key in testResults)
+            foreach (KeyValuePair<TestData, Dictionary<int, List<TestLineResult>>> testEntry in testResults)
             {
 
-                foreach (KeyValuePair<int, List<TestLineResult>> key2 in key.Value)
+                foreach (KeyValuePair<int, List<TestLineResult>> passEntry in testEntry.Value)
                 {
 
-                    foreach (TestLineResult testLineResult in key2.Value)
+                    foreach (TestLineResult testLineResult in passEntry.Value)
                     {
                         // Each line reads "command : parameter :  : message : passed", with CR LF
                         // pairs removed.
