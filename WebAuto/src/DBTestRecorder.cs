@@ -211,7 +211,7 @@ namespace WebAuto
                 }
                 if (arguments.Count > 0)
                 {
-                    string dbTestFileLocation = @"Browser?Data|IE,TestDB_"+objName+",TestDB_"+objName+".txt,some description,about:blank," + @txtTestResultsLocation.Text + @"\"+objName+","+txtTestRepoLocation.Text+","+connectionString+",about:blank,1,,>\n";
+                    string headerLine = @"Browser?Data|IE,TestDB_"+objName+",TestDB_"+objName+".txt,some description,about:blank," + @txtTestResultsLocation.Text + @"\"+objName+","+txtTestRepoLocation.Text+","+connectionString+",about:blank,1,,>\n";
                     string schemaName = "" ;
                     string parameters = "~";
                     string variables = "~";
@@ -318,9 +318,9 @@ namespace WebAuto
                     }
 
 
-                    string fileName2 = "\\Test_"+objName+".sql";
+                    string sqlFileName = "\\Test_"+objName+".sql";
 
-                    var sqlFile = txtTestRepoLocation.Text + fileName2;
+                    var sqlFile = txtTestRepoLocation.Text + sqlFileName;
 
                     if (File.Exists(sqlFile))
                     {
@@ -335,9 +335,9 @@ namespace WebAuto
 
                       }
 
-                    string fileName1 = "\\TestDB_" + objName + ".txt";
+                    string testFileName = "\\TestDB_" + objName + ".txt";
 
-                    var dbTestFile = txtTestFileLocation.Text + fileName1;
+                    var dbTestFile = txtTestFileLocation.Text + testFileName;
                     if (File.Exists(dbTestFile))
                     {
                         File.Delete(dbTestFile); //deletes the file if it already exists!
@@ -345,11 +345,11 @@ namespace WebAuto
                    
                     using (StreamWriter writer = File.CreateText(dbTestFile))
                     {
-                        writer.WriteLine(dbTestFileLocation + "\n");
+                        writer.WriteLine(headerLine + "\n");
                         writer.WriteLine(variables);
                         // The test file refers to the script by its bare file name, without the
                         // repo folder.
-                        writer.WriteLine("Data?Exec|"+fileName2.Replace("\\", "")+":" + query + ":ds2>\n");
+                        writer.WriteLine("Data?Exec|"+sqlFileName.Replace("\\", "")+":" + query + ":ds2>\n");
                         writer.WriteLine("Assert?AreEqual|Please enter a value to assert:Data[ds2,0,0]>\n");
                         writer.WriteLine("EndTest?End|true");
                        
@@ -406,8 +406,7 @@ namespace WebAuto
         }
         private string _randomNumber(int max)
         {
-            Random rnd = _random;
-            return rnd.Next(0, max).ToString();
+            return _random.Next(0, max).ToString();
         }
 
         private void ddlSqlLoginType_SelectedIndexChanged(object sender, EventArgs e)
@@ -440,16 +439,16 @@ namespace WebAuto
         /// </summary>
         private string _getServerConnectionString()
         {
-            string server = "";
+            string connectionString = "";
             if (ddlSqlLoginType.SelectedIndex == 1)//sql login is selected
             {
-                server = "Server=" + txtSqlServer.Text + ";User Id=" + txtSqlUserName.Text + ";Password=" + txtSqlServerPassword.Text + ";";
+                connectionString = "Server=" + txtSqlServer.Text + ";User Id=" + txtSqlUserName.Text + ";Password=" + txtSqlServerPassword.Text + ";";
             }
             else//windws Auth
             {
-                server = "Server=" + txtSqlServer.Text + ";Integrated Security=True;";
+                connectionString = "Server=" + txtSqlServer.Text + ";Integrated Security=True;";
             }
-            return server;
+            return connectionString;
         }
         
         /// <summary>
@@ -485,11 +484,11 @@ namespace WebAuto
                     return false;
                 }
             }
-            string server = _getServerConnectionString();
+            string connectionString = _getServerConnectionString();
             bool result = false;
             try
             {
-                using (SqlConnection testConnection = new SqlConnection(server))
+                using (SqlConnection testConnection = new SqlConnection(connectionString))
                     testConnection.Open();
                 result = true;
                 return result;

@@ -453,13 +453,9 @@ namespace WebAuto
                 // The row is found by the test's file name, which is the value shown in column 0.
                 testName = tRes.Key.TestFileName;
                 var td = tRes.Value;
-                double testDurationInSecs = 0;
-                var testStartTime = "";
-                var testEndTime = "";
 
                 foreach (var kv in td.Where(i => i.Key > -1)) //-1 is the Next iteration object
                 {
-                    var testIteration = kv;
                    
                     foreach (var r in kv.Value)
                     {
@@ -490,12 +486,8 @@ namespace WebAuto
                   
                     var tRes = testData;
                     var td = tRes.Value;
-                    double testDurationInSecs = 0;
-                    var testStartTime = "";
-                    var testEndTime = "";
                     foreach (var kv in td.Where(i => i.Key > -1)) //-1 is the Next iteration object
                     {
-                        var testIteration = kv;
 
                         foreach (var r in kv.Value)
                         {
@@ -593,7 +585,6 @@ namespace WebAuto
 
         private void _sendEmailOfResults()
         {
-            var errMsg = "";
             var totalTests = 0;
             List<TestDataResults> tdResults = new List<TestDataResults>();
           
@@ -635,7 +626,6 @@ namespace WebAuto
 
         private void _setStatus()
         {
-            var errMsg = "";
           var  testIndex = 0;
 
             
@@ -660,18 +650,13 @@ namespace WebAuto
         {
             foreach (KeyValuePair<TestData, Dictionary<int, List<TestLineResult>>> kv in TestResults)
             {
-                var t = kv;
-                var td = t.Value;
-                double testDurationInSecs = 0;
-                var testStartTime = "";
-                var testEndTime = "";
+                var td = kv.Value;
                 
                 foreach (var kvStep in td.Where(i => i.Key > -1)) //-1 is the Next iteration object
                   
                 {
-                    var testLine = kvStep;
 
-                    foreach (var r in testLine.Value)
+                    foreach (var r in kvStep.Value)
                     {
                         //if 1 fails,then all fails
                         var res = r;
@@ -694,17 +679,14 @@ namespace WebAuto
             }
 
             //Framework
-            string resultfolderLocation = "";
             foreach (KeyValuePair<TestData, Dictionary<int, List<TestLineResult>>> kv in TestResults)
             {
-                var t = kv;
-                var td = t.Value;
+                var td = kv.Value;
                
                 foreach (var kvStep in td.Where(i => i.Key > -1)) //-1 is the Next iteration object
                 {
-                    var testLine = kvStep;
 
-                    foreach (var r in testLine.Value)
+                    foreach (var r in kvStep.Value)
                     {
                         //if 1 fails,then all fails
                         var res = r;
@@ -731,7 +713,7 @@ namespace WebAuto
         private void _mapTestStatusToGridRow(List<Dictionary<TestData, Dictionary<int, List<TestLineResult>>>> testResults = null)
         {
             bool isFailed = false;
-            string _testBrowser = "";
+            string testBrowser = "";
 
             // Where is lazy, but TestResultsOfTest[0] is read at once, so onTestRunComplete must
             // have set it first. The group holds the entries whose TestName or TestFileName equals
@@ -759,15 +741,11 @@ namespace WebAuto
                 foreach (var testData in testGroup)
                 {
                     var tRes = testData;
-                    _testBrowser = tRes.Key.TestBrowser;
+                    testBrowser = tRes.Key.TestBrowser;
                     var td = tRes.Value;
-                    double testDurationInSecs = 0;
-                    var testStartTime = "";
-                    var testEndTime = "";
 
                     foreach (var kv in td.Where(i => i.Key > -1)) //-1 is the Next iteration object
                     {
-                        var testIteration = kv;
 
                         foreach (var r in kv.Value)
                         {
@@ -802,12 +780,8 @@ namespace WebAuto
                 {
                     var tRes = testData;
                     var td = tRes.Value;
-                    double testDurationInSecs = 0;
-                    var testStartTime = "";
-                    var testEndTime = "";
                     foreach (var kv in td.Where(i => i.Key > -1)) //-1 is the Next iteration object
                     {
-                        var testIteration = kv;
 
                         foreach (var r in kv.Value)
                         {
@@ -832,7 +806,7 @@ namespace WebAuto
                         break;
                     }
                 }
-                _updateRowStatus(CurrentTestRunning, isFailed, isFrameworkErr, frameworkErrorMessage, resultfolderLocation, _testBrowser);
+                _updateRowStatus(CurrentTestRunning, isFailed, isFrameworkErr, frameworkErrorMessage, resultfolderLocation, testBrowser);
                 // The chart is redrawn from the database after _updateRowStatus has saved this
                 // run, so the new run is included.
                 _populateChart();
@@ -987,9 +961,9 @@ namespace WebAuto
                 // starts checked.
                 if (fi.Extension == ".txt")
                 {
-                    var testName = TestFileReader.GetTestData(f).TestBrowser;
+                    var testBrowser = TestFileReader.GetTestData(f).TestBrowser;
                     var fileName = fi.Name;
-                    dataGridView1.Rows.Add(fileName, "", "", true, "", testName);
+                    dataGridView1.Rows.Add(fileName, "", "", true, "", testBrowser);
 
                 }
             }

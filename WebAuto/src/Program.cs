@@ -112,11 +112,11 @@ namespace WebAuto
 
                 // Entries with keys below zero are never printed; only keys of zero and above hold
                 // step results.
-                foreach (var dt in dict.Where(i => i.Key > -1))
+                foreach (var iteration in dict.Where(i => i.Key > -1))
                 {
-                    foreach (var dr in (List<TestLineResult>)dt.Value)
+                    foreach (var line in iteration.Value)
                     {
-                        Console.WriteLine(String.Format("{0}:{1}({2}) : {3}", dr.LineCommand, dr.LineSubCommand, dr.LineParameter, dr.LinePassed));
+                        Console.WriteLine(String.Format("{0}:{1}({2}) : {3}", line.LineCommand, line.LineSubCommand, line.LineParameter, line.LinePassed));
                     }
                 }
 
@@ -148,12 +148,12 @@ namespace WebAuto
             {
                 var dict = kvp.Value;
                
-                foreach (var dt in dict.Where(i => i.Key > -1))
+                foreach (var iteration in dict.Where(i => i.Key > -1))
                 {
-                    foreach (var dr in (List<TestLineResult>)dt.Value)
+                    foreach (var line in iteration.Value)
                     {
-                        isFailed = !dr.LinePassed;
-                        failErrorMessage = dr.LineMessage;
+                        isFailed = !line.LinePassed;
+                        failErrorMessage = line.LineMessage;
                         errorMessage = failErrorMessage;
                         if (isFailed)
                         {
@@ -181,13 +181,13 @@ namespace WebAuto
             {
                 var dict = kvp.Value;
 
-                foreach (var dt in dict.Where(i => i.Key > -1))
+                foreach (var iteration in dict.Where(i => i.Key > -1))
                 {
-                    foreach (var dr in (List<TestLineResult>)dt.Value)
+                    foreach (var line in iteration.Value)
                     {
-                        isFrameworkErr = dr.IsFrameworkError;
-                        frameworkErrorMessage = dr.LineMessage;
-                        ResultsFolderLocation = dr.ResultsFolderLocation;
+                        isFrameworkErr = line.IsFrameworkError;
+                        frameworkErrorMessage = line.LineMessage;
+                        ResultsFolderLocation = line.ResultsFolderLocation;
 
                         errorMessage = frameworkErrorMessage;
                         if (isFrameworkErr)

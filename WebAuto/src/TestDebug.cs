@@ -59,10 +59,10 @@ namespace WebAuto
                 if (!string.IsNullOrEmpty(strLine))
                 {
                     string name = "Line_" + iCount;
-                    var tmp = this.Controls.Find(name, true);
-                    if (tmp != null)
+                    var lineControls = this.Controls.Find(name, true);
+                    if (lineControls != null)
                     {
-                        tmp[0].BackColor = Color.White;
+                        lineControls[0].BackColor = Color.White;
                     }
                     iCount += 1;
                 }
@@ -104,9 +104,6 @@ namespace WebAuto
                 {
                     var LineResults = TestResult.Value;
 
-                    double avgTimeTakenInSec = 0;
-                    string failedMessage = "";
-                    string frameWorkErrorMessage = "";
 
 
                     // Only entries with a key of 0 or more are checked. The first failing line
@@ -114,10 +111,10 @@ namespace WebAuto
                     // nothing fails it holds the last line's message, but isFailed stays false.
                     foreach (var LineResult in LineResults.Where(i => i.Key > -1))
                     {
-                        foreach (var tmp in LineResult.Value)
+                        foreach (var line in LineResult.Value)
                         {
-                            isFailed = tmp.LinePassed == false;
-                            failErrorMessage = tmp.LineMessage;
+                            isFailed = line.LinePassed == false;
+                            failErrorMessage = line.LineMessage;
                             if (isFailed == true)
                             {
                                 break;
@@ -141,17 +138,14 @@ namespace WebAuto
                 {
                     var LineResults = TestResult.Value;
 
-                    double avgTimeTakenInSec = 0;
-                    string failedMessage = "";
-                    string frameWorkErrorMessage = "";
 
 
                     foreach (var LineResult in LineResults.Where(i => i.Key > -1))
                     {
-                        foreach (var tmp in LineResult.Value)
+                        foreach (var line in LineResult.Value)
                         {
-                            isFrameworkErr = tmp.IsFrameworkError == true;
-                            frameworkErrorMessage = tmp.LineMessage;
+                            isFrameworkErr = line.IsFrameworkError == true;
+                            frameworkErrorMessage = line.LineMessage;
                             if (isFrameworkErr == true)
                             {
                                 break;
@@ -191,13 +185,13 @@ namespace WebAuto
         {
             Control.CheckForIllegalCrossThreadCalls = false;
             string name = "Line_" + iLineCount;
-            var tmp = this.Controls.Find(name, true);
-            string namebp = "Line_BP_" + iLineCount;
-            var tmpbp = this.Controls.Find(namebp, true);
-            if (tmp != null)
+            var lineControls = this.Controls.Find(name, true);
+            string breakPointName = "Line_BP_" + iLineCount;
+            var breakPointControls = this.Controls.Find(breakPointName, true);
+            if (lineControls != null)
             {
 
-                if (tmp.Count() > 0)
+                if (lineControls.Count() > 0)
                 {
                     StreamReader sr = new StreamReader(_codeFile);
                     int iCount = 0;
@@ -206,24 +200,24 @@ namespace WebAuto
                     {
                         if (!string.IsNullOrEmpty(strLine))
                         {
-                            string name1 = "Line_" + iCount;
-                            var tmp1 = this.Controls.Find(name1, true);
-                            if (tmp1 != null)
+                            string rowName = "Line_" + iCount;
+                            var rowControls = this.Controls.Find(rowName, true);
+                            if (rowControls != null)
                             {
-                                tmp1[0].BackColor = Color.White;
+                                rowControls[0].BackColor = Color.White;
                             }
                             iCount += 1;
                         }
                     }
                     sr.Close();
-                    if (tmpbp != null)
+                    if (breakPointControls != null)
                     {
-                        if (tmpbp.Count() > 0)
+                        if (breakPointControls.Count() > 0)
                         {
                             // The label text is the only record of a breakpoint. "●" means set and
                             // anything else means not set, so lblTitle_Click must keep toggling
                             // between exactly these two strings.
-                            if (tmpbp[0].Text == "●")
+                            if (breakPointControls[0].Text == "●")
                             {
                                 _hasBreakPoint = true;
                             }
@@ -233,7 +227,7 @@ namespace WebAuto
                             }
                         }
                     }
-                    tmp[0].BackColor = Color.Yellow;
+                    lineControls[0].BackColor = Color.Yellow;
                     _getTestLineDebugDetails();
                     // The pause comes only after the line is highlighted and the tree is filled,
                     // so the paused window shows the command that just ended. While running to
@@ -262,7 +256,7 @@ namespace WebAuto
         /// </summary>
         void _addDataToTreeview()
         {
-            string sTmp = "";
+            string nodeText = "";
             treeView1.Nodes.Clear();
             treeView1.Nodes.Add("BrowserObject", "HTML");
             string url = TestCommands.Url;
@@ -281,24 +275,24 @@ namespace WebAuto
 
             // The key of each frame is its index, which is passed back to every attribute and HTML
             // call.
-            foreach (KeyValuePair<int, object> iframe in (Dictionary<int, object>)_browserObject.Frames())
+            foreach (KeyValuePair<int, object> iframe in _browserObject.Frames())
             {
 
-                sTmp = sTmp + " Name:" + _browserObject.GetIFrameAttributeValue(iframe.Key, "name");
-                sTmp = sTmp + " ID:" + _browserObject.GetIFrameAttributeValue(iframe.Key, "id");
+                nodeText = nodeText + " Name:" + _browserObject.GetIFrameAttributeValue(iframe.Key, "name");
+                nodeText = nodeText + " ID:" + _browserObject.GetIFrameAttributeValue(iframe.Key, "id");
                 try
                 {
-                    sTmp = sTmp + " Src:" + _browserObject.GetIFrameAttributeValue(iframe.Key, "src");
+                    nodeText = nodeText + " Src:" + _browserObject.GetIFrameAttributeValue(iframe.Key, "src");
                 }
                 catch
                 {
                     // A frame whose src cannot be read still gets a node, with an empty Src.
-                    sTmp += " Src:";
+                    nodeText += " Src:";
                 }
 
-                sTmp = sTmp + " HTML:" + _browserObject.HtmlIFrame(iframe.Key);
-                treeView1.Nodes["BrowserObject1"].Nodes.Add(new TreeNode(sTmp));
-                sTmp = "";
+                nodeText = nodeText + " HTML:" + _browserObject.HtmlIFrame(iframe.Key);
+                treeView1.Nodes["BrowserObject1"].Nodes.Add(new TreeNode(nodeText));
+                nodeText = "";
             }
             if (_paramLine != null)
             {
@@ -322,22 +316,22 @@ namespace WebAuto
             treeView1.Nodes["BrowserObjectTestLine"].Nodes.Add(new TreeNode("Passed : " + TestCommands.TestLineResult.LinePassed.ToString()));
             treeView1.Nodes.Add("BrowserObjectDataDB", "Variables-DATA");
             string rowCount = TestCommands._dataFromDB.Tables.Count.ToString();
-            string sData1 = "";
-            foreach (var Tables in TestCommands._dataVariables)
+            string tableText = "";
+            foreach (var table in TestCommands._dataVariables)
             {
-                sData1 = "Data Table Index:" + Tables.Key;
+                tableText = "Data Table Index:" + table.Key;
 
-                foreach (DataRow row in Tables.Value.Rows)
+                foreach (DataRow row in table.Value.Rows)
                 {
-                    foreach (DataColumn col in Tables.Value.Columns)
+                    foreach (DataColumn col in table.Value.Columns)
                     {
                         // All rows and columns of a table go into one node, written as
                         // "name:value" pairs with no separator between them.
-                        sData1 = sData1 + col.ColumnName + ":" + row[col].ToString();
+                        tableText = tableText + col.ColumnName + ":" + row[col].ToString();
                     }
                 }
-                treeView1.Nodes["BrowserObjectDataDB"].Nodes.Add(sData1);
-                sData1 = "";
+                treeView1.Nodes["BrowserObjectDataDB"].Nodes.Add(tableText);
+                tableText = "";
             }
 
             treeView1.Nodes.Add("BrowserObject3", "Elements");
@@ -364,23 +358,23 @@ namespace WebAuto
                             // drop the rest.
                             try
                             {
-                                string lElementoHtmlClassName = element.Value.GetType().ToString();
+                                string elementTypeName = element.Value.GetType().ToString();
                                 // Elements whose runtime type is the generic WatiN
                                 // ElementContainer are left out.
-                                if (lElementoHtmlClassName.Contains("WatiN.Core.ElementContainer`1") == false)
+                                if (elementTypeName.Contains("WatiN.Core.ElementContainer`1") == false)
                                 {
-                                    sTmp += element.Value.ElementHTMLType;
-                                    sTmp = sTmp + " Type:" + element.Value.ElementAttributes["Type"];
-                                    sTmp = sTmp + " Name:" + element.Value.ElementAttributes["Name"];
-                                    sTmp = sTmp + ", ID:" + element.Value.ElementAttributes["ID"];
-                                    sTmp = sTmp + ", ClassName:" + element.Value.ElementAttributes["ClassName"];
-                                    sTmp = sTmp + ", Style:" + element.Value.ElementAttributes["Style"];
-                                    sTmp = sTmp + ", Value:" + element.Value.ElementAttributes["Value"];
-                                    sTmp = sTmp + ", Click:" + element.Value.ElementAttributes["Click"];
-                                    sTmp = sTmp + ", Change:" + element.Value.ElementAttributes["Change"];
-                                    sTmp = sTmp + ", Href:" + element.Value.ElementAttributes["Href"];
-                                    treeView1.Nodes["BrowserObject3"].Nodes.Add(new TreeNode(sTmp));
-                                    sTmp = "";
+                                    nodeText += element.Value.ElementHTMLType;
+                                    nodeText = nodeText + " Type:" + element.Value.ElementAttributes["Type"];
+                                    nodeText = nodeText + " Name:" + element.Value.ElementAttributes["Name"];
+                                    nodeText = nodeText + ", ID:" + element.Value.ElementAttributes["ID"];
+                                    nodeText = nodeText + ", ClassName:" + element.Value.ElementAttributes["ClassName"];
+                                    nodeText = nodeText + ", Style:" + element.Value.ElementAttributes["Style"];
+                                    nodeText = nodeText + ", Value:" + element.Value.ElementAttributes["Value"];
+                                    nodeText = nodeText + ", Click:" + element.Value.ElementAttributes["Click"];
+                                    nodeText = nodeText + ", Change:" + element.Value.ElementAttributes["Change"];
+                                    nodeText = nodeText + ", Href:" + element.Value.ElementAttributes["Href"];
+                                    treeView1.Nodes["BrowserObject3"].Nodes.Add(new TreeNode(nodeText));
+                                    nodeText = "";
                                 }
                             }
                             catch { }
@@ -516,21 +510,18 @@ namespace WebAuto
         private void rtb_CursorPositionChanged(object sender, EventArgs e)
         {
             int xLineNumber = richerTextBox1.CurrentLine - 1;
-            int xColumnNumber = richerTextBox1.CurrentColumn;
-            int xCursorPosition = richerTextBox1.CurrentPosition;
             if (xLineNumber > 0)
             {
                 xLineNumber = xLineNumber - 1;
             }
-            var sTmp = richerTextBox1.Lines[xLineNumber];
-            if (!string.IsNullOrEmpty(sTmp))
+            var lineText = richerTextBox1.Lines[xLineNumber];
+            if (!string.IsNullOrEmpty(lineText))
             {
                 int firstCharIndexInLine = richerTextBox1.GetFirstCharIndexOfCurrentLine();
 
                 // find the line number with the desired first char index        
                 int correctLineNumber = richerTextBox1.GetLineFromCharIndex(firstCharIndexInLine);
-                var sss = richerTextBox1.Lines[xLineNumber];
-                richerTextBox1.Select(firstCharIndexInLine, sss.Length);
+                richerTextBox1.Select(firstCharIndexInLine, richerTextBox1.Lines[xLineNumber].Length);
                 richerTextBox1.SelectionFont = _boldFont;
                 richerTextBox1.SelectionColor = System.Drawing.Color.Red;
             }
@@ -539,9 +530,6 @@ namespace WebAuto
 
         private void rtb_SelectionChanged(object sender, EventArgs e)
         {
-            int xSelectionStart = richerTextBox1.SelectionStart;
-            int xSelectionEnd = richerTextBox1.SelectionEnd;
-            int xSelectionLength = richerTextBox1.SelectionLength;
         }
 
         private void _runTest()
@@ -630,10 +618,10 @@ namespace WebAuto
                     if (!string.IsNullOrEmpty(strLine))
                     {
                         string name = "Line_" + iCount;
-                        var tmp = this.Controls.Find(name, true);
-                        if (tmp != null)
+                        var lineControls = this.Controls.Find(name, true);
+                        if (lineControls != null)
                         {
-                            tmp[0].BackColor = Color.White;
+                            lineControls[0].BackColor = Color.White;
                         }
                         iCount += 1;
                     }
