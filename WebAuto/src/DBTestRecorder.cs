@@ -211,7 +211,7 @@ namespace WebAuto
                 }
                 if (arguments.Count > 0)
                 {
-                    string headerLine = @"Browser?Data|IE,TestDB_"+objName+",TestDB_"+objName+".txt,some description,about:blank," + @txtTestResultsLocation.Text + @"\"+objName+","+txtTestRepoLocation.Text+","+connectionString+",about:blank,1,,>\n";
+                    string headerLine = @"Browser?Data|IE,TestDB_"+objName+",TestDB_"+objName+".txt,some description,about:blank," + txtTestResultsLocation.Text + @"\"+objName+","+txtTestRepoLocation.Text+","+connectionString+",about:blank,1,,>\n";
                     string schemaName = "" ;
                     string parameters = "~";
                     string variables = "~";

@@ -464,7 +464,7 @@ namespace WebAuto
                     // _highlightTestCommand, button2_Click and onTestRunCompleteDebug find them by
                     // these names.
                     lblTitle.Name = "Line_BP_" + iCount;
-                    lblTitle.Text = string.Format(">", "");
+                    lblTitle.Text = ">";
                     // The label and text box of a row take consecutive tab stops. Row 3 gets 6 and
                     // 7.
                     lblTitle.TabIndex = iCount * 2 + 0;

@@ -234,7 +234,7 @@ namespace WebAutomation
 
                     while ((line = r.ReadLine()) != null)
                     {
-                        sqlToRun = sqlToRun + line + @Environment.NewLine;
+                        sqlToRun = sqlToRun + line + Environment.NewLine;
 
                     }
 

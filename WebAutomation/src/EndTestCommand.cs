@@ -52,7 +52,7 @@ namespace WebAutomation
             {
                 try
                 {
-                    passed = (System.Convert.ToBoolean(parameter[1].ToLower() == "true"));
+                    passed = parameter[1].ToLower() == "true";
                 }
                 catch { }
             }

@@ -118,7 +118,7 @@ namespace WebAutomation.Browsers.IE
 
         public override void WaitForCompleteIFrame(int iframeIndex, int secondsToWait)
         {
-            ((ie.Frames[iframeIndex])).DomContainer.WaitForComplete(secondsToWait);
+            ie.Frames[iframeIndex].DomContainer.WaitForComplete(secondsToWait);
         }
 
         public override ElementProperties ElementIFrame(int iframeIndex, string idOrNameOrClassOrValue)

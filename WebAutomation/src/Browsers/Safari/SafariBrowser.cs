@@ -79,7 +79,7 @@ namespace WebAutomation.Browsers.Safari
             }
             if (checkIframe)
             {
-                if ((iframe != null))
+                if (iframe != null)
                 {
                     _safari.SwitchTo().Frame(iframe);
                 }
